@@ -1,4 +1,3 @@
-using AForge.Video.DirectShow;
 using ElveZo.Controls;
 using ElveZo.Libraries;
 using ElveZo.Templates;
@@ -172,6 +171,8 @@ namespace ElveZo {
             Application.EnableVisualStyles();
             Window = window;
             InitializeComponent();
+            Load += Konfiguration_Load;
+            nudScreenSaverIdleTime.Maximum = int.MaxValue;
             InitializeView();
             tslStatusText.Text = string.Empty;
             tslPrinterData.Text = string.Empty;
@@ -340,6 +341,7 @@ namespace ElveZo {
             }
             tbName.Text = template.Name;
             tbHPGLPath.Text = template.HPGLPath;
+            chkPrintHPGL.Checked = template.UseHpgl;
             tbPreviewImage.Text = template.PreviewImage;
             chkDisplayLikeLabel.Checked = template.DisplayLikeLabel;
             nudDisplayOffsetX.Value = template.DisplayOffset.X;
@@ -480,7 +482,7 @@ namespace ElveZo {
             _paperSizes.Clear();
             foreach (PaperSize size in settings.PaperSizes) {
                 cbPrintPaperSize.InvokeIfRequired(() => {
-                    _paperSizes.Add(cbPrintPaperSize.Items.Add($"{size.PaperName} ({size.Width / 100}'' X {size.Height / 100}'')"), size);
+                    _paperSizes.Add(cbPrintPaperSize.Items.Add($"{size.PaperName} ({size.Width / 100f}'' X {size.Height / 100f}'')"), size);
                 });
             }
             if (cbPrintPaperSize.Items.Count > 0) {
@@ -629,20 +631,21 @@ namespace ElveZo {
 
                             if (!string.IsNullOrWhiteSpace(identifier) &&
                                 toUse != null) {
-                                VideoCaptureDevice videoCaptureDevice = new VideoCaptureDevice(toUse.WebcamMoniker);
+                                int.TryParse(toUse.WebcamMoniker, out int deviceIndex);
+                                var capabilities = WebcamCapture.GetResolutions(deviceIndex);
                                 System.Drawing.Size resolution;
-                                if (videoCaptureDevice.VideoCapabilities.Length > 0) {
-                                    AForge.Video.DirectShow.VideoCapabilities capability;
-                                    if (toUse.ResolutionIndex >= 0 && toUse.ResolutionIndex < videoCaptureDevice.VideoCapabilities.Length) {
-                                        capability = videoCaptureDevice.VideoCapabilities[(toUse.ResolutionIndex)];
+                                if (capabilities.Count > 0) {
+                                    VideoResolution capability;
+                                    if (toUse.ResolutionIndex >= 0 && toUse.ResolutionIndex < capabilities.Count) {
+                                        capability = capabilities[(toUse.ResolutionIndex)];
                                     }
                                     else {
-                                        capability = videoCaptureDevice.VideoCapabilities[videoCaptureDevice.VideoCapabilities.Length - 1];
+                                        capability = capabilities[capabilities.Count - 1];
                                     }
-                                    resolution = capability.FrameSize;
+                                    resolution = new System.Drawing.Size(capability.Width, capability.Height);
                                 }
                                 else {
-                                    resolution = videoCaptureDevice.VideoResolution.FrameSize;
+                                    resolution = new System.Drawing.Size(640, 480);
                                 }
                                 if (!arbitraryText.ContainsKey(identifier))
                                     arbitraryText.Add(identifier, resolution.WebcamPlaceholder());
@@ -1876,8 +1879,7 @@ namespace ElveZo {
 
         #region MenuItems
         private void lizenzAktivierenToolStripMenuItem_Click(object sender, EventArgs e) {
-            License.UI.Aktivieren aktivieren = new License.UI.Aktivieren(App._manager, 3);
-            aktivieren.Icon = this.Icon;
+            Views.LicenseDialog aktivieren = new Views.LicenseDialog(App._manager);
             aktivieren.ShowDialog();
             PrüfeLizenzFeatures();
         }
@@ -1974,12 +1976,10 @@ namespace ElveZo {
         #region Data
 
         private GeneralOptions GetGeneralOptions() {
-            var currentOptions = GeneralOptions.Load();
-            GeneralOptions options = new GeneralOptions();
+            GeneralOptions options = GeneralOptions.Load();
             options.ScreenSaver = GetScreenSaverOptions();
             options.ShowMainBackground = chkShowMainBackground.Checked;
             options.MainBackground = tbMainBackground.Text;
-            options.PasswordHash = currentOptions.PasswordHash;
             options.NextButtonTemplate = (ImageTemplate)sliderNextImageTemplate.GetTemplate();
             options.NextButtonTemplate.Identifier = "NextButton";
             options.PreviousButtonTemplate = (ImageTemplate)sliderPreviousImageTemplate.GetTemplate();

@@ -26,7 +26,7 @@ namespace ElveZo
         private void btnPurchaseLicense_Click(object sender, RoutedEventArgs e)
         {
             // Opens the link in the default browser through the shell.
-            Process.Start(Konfiguration.PurchaseLink);
+            Process.Start(new ProcessStartInfo(Konfiguration.PurchaseLink) { UseShellExecute = true });
         }
     }
 }

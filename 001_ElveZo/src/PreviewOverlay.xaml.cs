@@ -1,8 +1,6 @@
-using ElveZo.Libraries.PrinterStatusHelper;
+using static ElveZo.Libraries.PrinterStatusHelper;
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using System.Collections.Generic;
-using System.Control;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

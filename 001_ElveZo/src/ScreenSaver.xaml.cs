@@ -1,5 +1,4 @@
 using System;
-using System.Control;
 using System.IO;
 using System.Threading;
 using System.Windows;

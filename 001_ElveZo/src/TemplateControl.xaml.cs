@@ -1,9 +1,6 @@
 using ElveZo.Libraries;
-using ElveZo.Libraries.Extensions;
 using ElveZo.Models;
-using ElveZo.Options;
 using ElveZo.Templates;
-using FluidKit.Controls;
 using Label = System.Windows.Controls.Label;
 using System;
 using System.Collections.Concurrent;
@@ -1362,7 +1359,7 @@ namespace ElveZo
         public bool IsInPreview { get; set; } = false;
         public void Loading(bool loading)
         {
-            if (loading && BaseTemplate.LoadingScreenType != LoadingScreenType.Aus) // Laden
+            if (loading && BaseTemplate.LoadingScreenType != LoadingScreenType.None) // Laden
             {
                 // Any existing loading screen is removed first, so repeated calls never stack two
                 // indicators.
@@ -1825,7 +1822,7 @@ namespace ElveZo
                     wd.Bitmap.WriteBitmap(bmp);
 
                     // Set image size
-                    if (wd.Template.SizingOptions == WebcamTemplate.Sizing.Individuell && wd.Template.Size.Width > 0 && wd.Template.Size.Height > 0)
+                    if (wd.Template.SizingOptions == ImageSizingOptions.Absolute && wd.Template.Size.Width > 0 && wd.Template.Size.Height > 0)
                     {
                         double desiredWidth = wd.Template.Size.Width * options.Scale;
                         double desiredHeight = wd.Template.Size.Height * options.Scale;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using AForge.Video.DirectShow;
 using ElveZo.Controls;
 using ElveZo.Libraries;
 using ElveZo.Templates;
@@ -27,7 +26,7 @@ namespace ElveZo
         private WebcamTemplate template = new WebcamTemplate();
 
         private KonfigurationsModus modus;
-        private Dictionary<int, FilterInfo> videoDevices = new Dictionary<int, FilterInfo>();
+        private Dictionary<int, VideoDeviceInfo> videoDevices = new Dictionary<int, VideoDeviceInfo>();
         /// <summary>
         /// While false, control changes do not raise DataChanged, so values loaded from a template
         /// are not reported as user edits.
@@ -205,8 +204,7 @@ namespace ElveZo
             videoDevices.Clear();
             cbWebcam.Items.Clear();
 
-            var videoDevicesColl = new FilterInfoCollection(FilterCategory.VideoInputDevice);
-            foreach (FilterInfo f in videoDevicesColl)
+            foreach (VideoDeviceInfo f in WebcamCapture.GetVideoDevices())
             {
                 // Items.Add returns the new item's index, so each dictionary key equals that
                 // camera's position in cbWebcam and SelectedIndex can be used directly as a lookup
@@ -221,7 +219,7 @@ namespace ElveZo
         public void ApplySettings(Template tpl)
         {
             // Throws InvalidCastException for any template that is not a WebcamTemplate.
-            WebcamTemplate template = (WebcamTemplate)tpl;
+            template = (WebcamTemplate)tpl;
             _propagateUpdate = false;
 
             nudWebcamX.Value = (decimal)template.Location.X;
@@ -238,7 +236,7 @@ namespace ElveZo
             #region Webcam
 
             // Webcam
-            var firstFoundWebcam = videoDevices.Where(x => x.Value.MonikerString.Equals(template.WebcamMoniker));
+            var firstFoundWebcam = videoDevices.Where(x => x.Value.DevicePath.Equals(template.WebcamMoniker));
             if (firstFoundWebcam.Any())
             {
                 // Setting SelectedIndex runs cbWebcam_SelectedIndexChanged, which refills the
@@ -268,7 +266,7 @@ namespace ElveZo
                 Identifier = Template.Identifier,
                 RemoveBackground = chkWebcamRemoveBackground.Checked,
                 // Webcam
-                WebcamMoniker = cbWebcam.SelectedIndex < 0 ? null : videoDevices[cbWebcam.SelectedIndex].MonikerString,
+                WebcamMoniker = cbWebcam.SelectedIndex < 0 ? null : videoDevices[cbWebcam.SelectedIndex].DevicePath,
                 ResolutionIndex = cbResolutionSelection.SelectedIndex,
                 Rotation = (int)nudWebcamRotation.Value,
                 // Binding
@@ -312,12 +310,10 @@ namespace ElveZo
 
             if (cbWebcam.SelectedIndex >= 0 && videoDevices.ContainsKey(cbWebcam.SelectedIndex))
             {
-                var videoDevice = new VideoCaptureDevice(videoDevices[cbWebcam.SelectedIndex].MonikerString);
-
-                foreach (var videoCapability in videoDevice.VideoCapabilities)
+                foreach (var videoCapability in WebcamCapture.GetResolutions(videoDevices[cbWebcam.SelectedIndex].Index))
                 {
-                    cbResolutionSelection.Items.Add(string.Format("{0}x{1}@{2}FPS", videoCapability.FrameSize.Width,
-                        videoCapability.FrameSize.Height, videoCapability.AverageFrameRate));
+                    cbResolutionSelection.Items.Add(string.Format("{0}x{1}@{2}FPS", videoCapability.Width,
+                        videoCapability.Height, videoCapability.FrameRate));
                 }
             }
         }

@@ -84,7 +84,7 @@ namespace ElveZo.Controls
             tbTextFont.Text = template.TextSettings.FontString;
             pnlTextFontColor.BackColor = template.TextSettings.FontColor;
 
-            nudTextChangeTime.Value = template.ChangeTime;
+            nudTextChangeTime.Value = template.ScrollSpeed;
             rtbTextChangeText.Text = template.Text;
             _propagateUpdate = true;
 
@@ -104,7 +104,7 @@ namespace ElveZo.Controls
                     FontColor = pnlTextFontColor.BackColor
                 },
                 Text = rtbTextChangeText.Text,
-                ChangeTime = (int) nudTextChangeTime.Value
+                ScrollSpeed = (int) nudTextChangeTime.Value
             };
         }
 
@@ -129,7 +129,7 @@ namespace ElveZo.Controls
                 if (chkTextShow.Checked) return nudTextChangeTime.Value > 0;
 
                 return true;
-            }, "Die Wechselzeit muss länger als 0 Sekunden dauern");
+            }, "Die Geschwindigkeit muss größer als 0 sein");
 
             lblTextFont.AddValidation(() =>
             {
@@ -270,9 +270,9 @@ namespace ElveZo.Controls
             this.lblTextY = new System.Windows.Forms.Label();
             this.lblTextX = new System.Windows.Forms.Label();
             this.chkTextShow = new System.Windows.Forms.CheckBox();
-            this.nudTextY = new ElveZo.NumericUpDownWithUnit();
-            this.nudTextX = new ElveZo.NumericUpDownWithUnit();
-            this.nudTextChangeTime = new ElveZo.NumericUpDownWithUnit();
+            this.nudTextY = new ElveZo.Controls.NumericUpDownWithUnit();
+            this.nudTextX = new ElveZo.Controls.NumericUpDownWithUnit();
+            this.nudTextChangeTime = new ElveZo.Controls.NumericUpDownWithUnit();
             this.rtbTextChangeText = new System.Windows.Forms.RichTextBox();
             this.gbTextChangeText.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudTextY)).BeginInit();
@@ -309,7 +309,7 @@ namespace ElveZo.Controls
             this.lblTextChangeTime.Name = "lblTextChangeTime";
             this.lblTextChangeTime.Size = new System.Drawing.Size(65, 13);
             this.lblTextChangeTime.TabIndex = 9;
-            this.lblTextChangeTime.Text = "Wechselzeit";
+            this.lblTextChangeTime.Text = "Geschwindigkeit";
             // 
             // pnlTextFontColor
             // 
@@ -400,7 +400,7 @@ namespace ElveZo.Controls
             this.nudTextChangeTime.Name = "nudTextChangeTime";
             this.nudTextChangeTime.Size = new System.Drawing.Size(90, 20);
             this.nudTextChangeTime.TabIndex = 10;
-            this.nudTextChangeTime.Unit = "sek";
+            this.nudTextChangeTime.Unit = "px/s";
             this.nudTextChangeTime.UnitFirst = false;
             // 
             // rtbTextChangeText

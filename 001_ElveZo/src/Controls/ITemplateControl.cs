@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ElveZo.Libraries;
-using ElveZo.Subprogram.Serializer.Elements;
 using ElveZo.Templates;
 
 #pragma warning disable

@@ -129,7 +129,7 @@ namespace ElveZo.Controls
                 return true;
             }, "Die Skalierung des Knopf muss größer 0% sein");
 
-            lblImageButtonScale.AddValidation(() =>
+            lblImageButtonPath.AddValidation(() =>
             {
                 if (chkImageButtonShow.Checked)
                 {
@@ -268,10 +268,10 @@ namespace ElveZo.Controls
             this.lblImageButtonX = new System.Windows.Forms.Label();
             this.btnImageButtonSelect = new System.Windows.Forms.Button();
             this.tbImageButtonPath = new System.Windows.Forms.TextBox();
-            this.nudImageButtonScale = new ElveZo.NumericUpDownWithUnit();
+            this.nudImageButtonScale = new ElveZo.Controls.NumericUpDownWithUnit();
             this.chkImageButtonShow = new System.Windows.Forms.CheckBox();
-            this.nudImageButtonY = new ElveZo.NumericUpDownWithUnit();
-            this.nudImageButtonX = new ElveZo.NumericUpDownWithUnit();
+            this.nudImageButtonY = new ElveZo.Controls.NumericUpDownWithUnit();
+            this.nudImageButtonX = new ElveZo.Controls.NumericUpDownWithUnit();
             this.cbChooseFunction = new System.Windows.Forms.ComboBox();
             this.lblChooseFunction = new System.Windows.Forms.Label();
             this.gbImageButtonTemplate.SuspendLayout();

@@ -1,7 +1,5 @@
 using System.Linq;
 using ElveZo.Libraries;
-using ElveZo.Libraries.Serializer;
-using ElveZo.Subprogram.Serializer.Elements;
 using ElveZo.Templates;
 
 namespace ElveZo.Controls

@@ -1,5 +1,3 @@
-using ElveZo.Controls.Data;
-using ElveZo.Controls.Data.Attribute;
 using ElveZo.Libraries;
 using ElveZo.Templates;
 using System;
@@ -213,6 +211,7 @@ namespace ElveZo.Controls
       // The panel is emptied before the layer is removed, so it never shows a control whose layer
       // is gone.
       SelectLayer(-1);
+      ((Control)Layers[index].Control).Dispose();
       Layers.RemoveAt(index);
       BuildListBox();
 
@@ -321,6 +320,7 @@ namespace ElveZo.Controls
     public void LoadTemplates(List<ElveZo.Templates.Template> templates)
     {
       _propagateUpdate = false;
+      Layers.ForEach(x => ((Control)x.Control).Dispose());
       Layers.Clear();
 
       // Descending ZIndex puts the frontmost template first, which reverses the numbering done in

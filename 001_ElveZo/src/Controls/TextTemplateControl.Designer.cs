@@ -11,11 +11,11 @@ namespace ElveZo.Controls
 {
     [Name("Text", "*")]
     [KonfigurationsModus(KonfigurationsModus.Anzeige)]
-    [CorrespondingType(typeof(TextTemplate))]
+    [CorrespondingType(typeof(LabelTemplate))]
     public class TextTemplateControl : UserControl, ITemplateControl
     {
-        private TextTemplate template = new TextTemplate();
-        public TextTemplate Template { get {
+        private LabelTemplate template = new LabelTemplate();
+        public LabelTemplate Template { get {
                 return template;
             } set {
                 template = value;
@@ -41,7 +41,7 @@ namespace ElveZo.Controls
 
         private bool _propagateUpdate = true;
 
-        public TextTemplateControl(TextTemplate template) : this() {
+        public TextTemplateControl(LabelTemplate template) : this() {
             _propagateUpdate = false;
             this.Template = template;
             this.ApplySettings(Template);
@@ -59,7 +59,7 @@ namespace ElveZo.Controls
         }
 
         public void ApplySettings(Template tpl) {
-            TextTemplate template = (TextTemplate)tpl;
+            LabelTemplate template = (LabelTemplate)tpl;
 
             _propagateUpdate = false;
 
@@ -79,7 +79,7 @@ namespace ElveZo.Controls
         }
 
         public Template GetTemplate() {
-            return new TextTemplate() {
+            return new LabelTemplate() {
                 Location = new Point((int)nudTextX.Value, (int)nudTextY.Value),
                 Show = chkShowText.Checked,
                 ZIndex = Template.ZIndex,
@@ -234,8 +234,8 @@ namespace ElveZo.Controls
             this.lblTextY = new System.Windows.Forms.Label();
             this.lblTextX = new System.Windows.Forms.Label();
             this.chkShowText = new System.Windows.Forms.CheckBox();
-            this.nudTextY = new ElveZo.NumericUpDownWithUnit();
-            this.nudTextX = new ElveZo.NumericUpDownWithUnit();
+            this.nudTextY = new ElveZo.Controls.NumericUpDownWithUnit();
+            this.nudTextX = new ElveZo.Controls.NumericUpDownWithUnit();
             this.rtbText = new System.Windows.Forms.RichTextBox();
             this.gbShowText.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.nudTextY)).BeginInit();

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Ink;
-using ElveZo.Subprogram.Serializer.Elements;
 
 #pragma warning disable
 

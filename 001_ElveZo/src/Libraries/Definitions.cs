@@ -1,5 +1,3 @@
-using FluidKit.Controls;
-using FluidKit.Controls.Ruler;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

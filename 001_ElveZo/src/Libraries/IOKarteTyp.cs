@@ -15,7 +15,6 @@ using Printing = System.Drawing.Printing;
 using static System.Net.Mime.MediaTypeNames;
 using WinPrint = System.Drawing.Printing;
 using ElveZo.Templates;
-using ElveZo.Libraries.Serializer;
 
 #pragma warning disable
 

@@ -10,7 +10,7 @@ using Primera.Print.Registration;
 
 namespace ElveZo.Libraries
 {
-    public class PrimeraExtension
+    public static class PrimeraExtension
     {
         private static string MaterialBaseLink = "https://www.etikettenshop.example/etiketten_fuer_etikettendrucker/filter/33f-fur-drucker";
         private static string TinteBaseLink = "https://www.etikettenshop.example/farb_etikettendrucker/primera_lx_zubehoer/filter/33f-fur-drucker";
@@ -87,7 +87,7 @@ namespace ElveZo.Libraries
             return null;
         }
 
-        public static PrimeraPrinterData GetData(string name)
+        public static PrimeraPrinterData GetData(this string name)
         {
             var manager = PrinterManager.Instance;
             var printer = GetPrinter(manager, name);
@@ -326,10 +326,9 @@ namespace ElveZo.Libraries
                     {
                         foreach (var link in listOfLink)
                         {
-                            // Under .NET Framework, Process.Start with a URL goes through the
-                            // shell and opens the default browser. Each distinct link gets its own
-                            // call.
-                            Process.Start(link);
+                            // A URL opens in the default browser through the shell. Each distinct
+                            // link gets its own call.
+                            Process.Start(new ProcessStartInfo(link) { UseShellExecute = true });
                         }
                     }
                 }

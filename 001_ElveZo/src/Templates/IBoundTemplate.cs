@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Ink;
 using System.Xml.Serialization;
-using ElveZo.Libraries.Serializer;
-using ElveZo.Subprogram.Serializer.Elements;
 
 #pragma warning disable
 

@@ -76,7 +76,7 @@ namespace ElveZo.Templates
                     float printDpi = options.TargetDPIX > 0 ? options.TargetDPIX : 96f;
                     gif.SetResolution(printDpi, printDpi);
                 }
-                else if (SizingOptions == ImageSizingOptions.Size)
+                else if (SizingOptions == ImageSizingOptions.Absolute)
                 {
                     // Größe in mm vom Drucker-DPI zu Pixeln konvertieren
                     if (Size.Width > 0 && Size.Height > 0)
@@ -127,7 +127,7 @@ namespace ElveZo.Templates
 
                 // Zielgröße in mm bestimmen
                 float mmWidth, mmHeight;
-                if (SizingOptions == ImageSizingOptions.Size && Size.Width > 0 && Size.Height > 0)
+                if (SizingOptions == ImageSizingOptions.Absolute && Size.Width > 0 && Size.Height > 0)
                 {
                     mmWidth = Size.Width;
                     mmHeight = Size.Height;
@@ -260,7 +260,7 @@ namespace ElveZo.Templates
                     UpdatePlayer(img);
 
                     // Ändert die Größe
-                    if (SizingOptions == ImageSizingOptions.Size)
+                    if (SizingOptions == ImageSizingOptions.Absolute)
                     {
                         if (Size.Width > 0 && Size.Height > 0)
                         {
@@ -312,7 +312,7 @@ namespace ElveZo.Templates
                             img1 = (Bitmap)img1.Scale(scaleX * options.Scale);
                         }
                     }
-                    else if (SizingOptions == ImageSizingOptions.Size)
+                    else if (SizingOptions == ImageSizingOptions.Absolute)
                     {
                         if (Size.Width > 0 && Size.Height > 0)
                         {

@@ -1,6 +1,5 @@
 using ElveZo.Controls;
 using ElveZo.Models;
-using ElveZo.Presentation;
 using ElveZo.Libraries;
 using System.Drawing;
 using System.Windows;
@@ -12,7 +11,6 @@ using Size = System.Drawing.Size;
 using WF = System.Windows.Forms;
 using System.Drawing.Text;
 using System.Security.Principal;
-using FluidKit.Controls;
 using System.Windows.Controls;
 
 namespace ElveZo.Templates

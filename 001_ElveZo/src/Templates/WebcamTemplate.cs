@@ -1,7 +1,6 @@
 using ElveZo.Controls;
 using ElveZo.Libraries;
 using ElveZo.Models;
-using ElveZo.Presentation;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -29,7 +28,7 @@ namespace ElveZo.Templates
         /// other setting the template is neither rendered nor displayed.
         /// </summary>
         [XmlIgnore]
-        private bool RequiresRender => this.SizingOptions == ImageSizingOptions.Scale && this.Scale > 0 || this.SizingOptions == ImageSizingOptions.Resize && this.Size.Width > 0 && this.Size.Height > 0;
+        private bool RequiresRender => this.SizingOptions == ImageSizingOptions.Scale && this.Scale > 0 || this.SizingOptions == ImageSizingOptions.Absolute && this.Size.Width > 0 && this.Size.Height > 0;
 
         public static System.Drawing.Image CachedWebcam { get; set; }
 
@@ -112,7 +111,7 @@ namespace ElveZo.Templates
                                 webcam = (Bitmap)webcam.Scale(s);
                             }
                         }
-                        else if (SizingOptions == ImageSizingOptions.Resize)
+                        else if (SizingOptions == ImageSizingOptions.Absolute)
                         {
                             if (Size.Width > 0)
                             {
@@ -213,7 +212,7 @@ namespace ElveZo.Templates
 
                 // --- Größe (mm) ---
                 float widthMm, heightMm;
-                if (this.SizingOptions == ImageSizingOptions.Resize && this.Size.Width > 0)
+                if (this.SizingOptions == ImageSizingOptions.Absolute && this.Size.Width > 0)
                 {
                     // Konfigurierte Breite + Kamera-Aspekt bestimmen die Hoehe.
                     float aspect = GetCameraAspectRatio();
@@ -303,7 +302,7 @@ namespace ElveZo.Templates
 
                 // WICHTIG: bei Resize-Einstellung die Größe in px aus der globalen Kamera-Auflösung
                 // berechnen, um Verzerrungen durch Skalierung zu vermeiden.
-                if (this.SizingOptions == ImageSizingOptions.Resize && this.Size.Width > 0)
+                if (this.SizingOptions == ImageSizingOptions.Absolute && this.Size.Width > 0)
                 {
                     float cameraAspect = GetCameraAspectRatio();
                     float mmHeight = this.Size.Width / cameraAspect;

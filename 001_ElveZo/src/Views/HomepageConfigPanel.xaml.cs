@@ -11,21 +11,10 @@ using System.Drawing;
 using System.Drawing.Text;
 using System.Drawing.Imaging;
 using System.Linq;
-using ElveZo.Printing.Devices;
-using ElveZo.Printing.Docs;
-using ElveZo.Printing;
-using ElveZo.UI.Editor.Drawing;
 using ElveZo.Models;
-using ElveZo.Models.Options;
-using ElveZo.Infrastructure;
-using ElveZo.Infrastructure.Logging;
-using ElveZo.Infrastructure.Helpers;
-using ElveZo.Management;
-using ElveZo.UI.Editor;
 using System.Drawing.Printing;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Interop;
-using ElveZo.UI.Editor.Dialogs;
 using System.Text.Json;
 
 namespace ElveZo.Views
