@@ -159,9 +159,10 @@ public class Exporter
             File.Copy(settingsFile, targetSettingsFile, true);
             try
             {
-                // Load takes no path, so the settings it returns come from wherever
-                // GeneralOptions.Load reads; any exception falls back to default options.
-                generalOptions = GeneralOptions.Load();
+                // The imported settings become the current settings, as in the standard import;
+                // any exception falls back to default options.
+                generalOptions = GeneralOptions.Load(targetSettingsFile);
+                generalOptions.Save().ToList();
             }
             catch
             {
