@@ -263,9 +263,10 @@ namespace ElveZo.Templates
             var prefixFont = PrefixSettings.GetFont();
             var suffixFont = SuffixSettings.GetFont();
 
-            float printFontSize = printFont.Size;
-            float prefixFontSize = prefixFont.Size;
-            float suffixFontSize = suffixFont.Size;
+            // The canvas works in millimetres, the font sizes are given in points
+            float printFontSize = printFont.SizeInPoints * 25.4f / 72f;
+            float prefixFontSize = prefixFont.SizeInPoints * 25.4f / 72f;
+            float suffixFontSize = suffixFont.SizeInPoints * 25.4f / 72f;
 
             // AutoDownscaling: Schriftgröße reduzieren bis Text ins Label passt
             float strokeReduction = 0f;

@@ -79,7 +79,8 @@ namespace ElveZo.Templates
 				return;
 
 			Font font = TextSettings.GetFont();
-			float size = font.Size;
+			// The canvas works in millimetres, the font size is given in points
+			float size = font.SizeInPoints * 25.4f / 72f;
 			SkiaSharp.SKFontStyleWeight weight = font.Bold ? SkiaSharp.SKFontStyleWeight.Bold : SkiaSharp.SKFontStyleWeight.Normal;
 			SkiaSharp.SKFontStyleSlant slant = font.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
 

@@ -1,0 +1,193 @@
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.Text;
+using ElveZo.Models;
+using ElveZo.Templates;
+using Xunit;
+
+namespace ElveZo.Tests;
+
+public class RenderTests : IDisposable
+{
+    private readonly TestFolder _folder = new TestFolder();
+    private readonly System.Globalization.CultureInfo _culture = System.Globalization.CultureInfo.CurrentCulture;
+
+    public RenderTests()
+    {
+        // The program runs in German; its font strings are written in that culture
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+    }
+
+    public void Dispose()
+    {
+        System.Globalization.CultureInfo.CurrentCulture = _culture;
+        _folder.Dispose();
+    }
+
+    private string CreateImage(string name, Color color)
+    {
+        var path = Path.Combine(_folder.Root, name);
+        using var bitmap = new Bitmap(100, 50);
+        using (var g = Graphics.FromImage(bitmap))
+            g.Clear(color);
+        bitmap.Save(path, ImageFormat.Png);
+        return path;
+    }
+
+    private static TextSettings Font() => new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", 20)), FontColor = new XmlColor { Color = Color.Black } };
+
+    /// <summary>
+    /// A 4 x 3 inch label at 100 DPI (400 x 300 px): a text at 50/20 mm, an input field at 50/50 mm bound to "kInput",
+    /// a red image at 5/60 mm (20 x 10 mm), a webcam picture at 70/55 mm (20 mm wide) bound to "kCam", and a green
+    /// image button and a hidden green image that must not be printed.
+    /// </summary>
+    private DesignTemplate CreateDesign()
+    {
+        var design = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), Resolution = new PrinterResolution { X = 100, Y = 100 } };
+        design.PrintTemplates.Add(new LabelTemplate { Identifier = "kLabel", Show = true, Text = "HALLO", Location = new PointF(50, 20), TextSettings = Font() });
+        design.PrintTemplates.Add(new InputTemplate { Identifier = "kPrintInput", BoundIdentifier = "kInput", Show = true, Location = new PointF(50, 50), Width = 80, Height = 10, TextSettings = Font() });
+        design.PrintTemplates.Add(new ImageTemplate { Identifier = "kImage", Show = true, Image = CreateImage("rot.png", Color.Red), Location = new PointF(5, 60), SizingOptions = ImageSizingOptions.Absolute, Size = new SizeF(20, 10) });
+        design.PrintTemplates.Add(new WebcamTemplate { Identifier = "kPrintCam", BoundIdentifier = "kCam", Show = true, Location = new PointF(70, 55), SizingOptions = ImageSizingOptions.Absolute, Size = new SizeF(20, 10) });
+        design.PrintTemplates.Add(new ImageButtonTemplate { Identifier = "kButton", Show = true, Image = CreateImage("knopf.png", Color.Lime), Location = new PointF(5, 5) });
+        design.PrintTemplates.Add(new ImageTemplate { Identifier = "kHidden", Show = false, Image = CreateImage("versteckt.png", Color.Lime), Location = new PointF(5, 5) });
+        return design;
+    }
+
+    private static Dictionary<string, object> Data(string inputKey = "kInput", string camKey = "kCam")
+    {
+        var webcam = new Bitmap(160, 90);
+        using (var g = Graphics.FromImage(webcam))
+            g.Clear(Color.Yellow);
+        return new Dictionary<string, object> { [inputKey] = "Welt", [camKey] = webcam };
+    }
+
+    /// <summary>The box of the pixels matching the colour test inside an area, in pixels; Empty when none.</summary>
+    private static Rectangle Ink(Image image, Func<Color, bool> match, Rectangle area)
+    {
+        var bitmap = (Bitmap)image;
+        int minX = int.MaxValue, minY = int.MaxValue, maxX = -1, maxY = -1;
+        for (int y = Math.Max(0, area.Top); y < Math.Min(bitmap.Height, area.Bottom); y++)
+            for (int x = Math.Max(0, area.Left); x < Math.Min(bitmap.Width, area.Right); x++)
+                if (match(bitmap.GetPixel(x, y)))
+                {
+                    minX = Math.Min(minX, x); minY = Math.Min(minY, y);
+                    maxX = Math.Max(maxX, x); maxY = Math.Max(maxY, y);
+                }
+        return maxX < 0 ? Rectangle.Empty : Rectangle.FromLTRB(minX, minY, maxX + 1, maxY + 1);
+    }
+
+    private static readonly Rectangle Everywhere = new Rectangle(0, 0, 1000, 1000);
+    private static readonly Rectangle LabelArea = new Rectangle(100, 40, 200, 70);
+    private static readonly Rectangle InputArea = new Rectangle(100, 170, 200, 40);
+    private static bool Dark(Color c) => c.R < 100 && c.G < 100 && c.B < 100;
+    private static bool Red(Color c) => c.R > 200 && c.G < 60 && c.B < 60;
+    private static bool Yellow(Color c) => c.R > 200 && c.G > 200 && c.B < 60;
+    private static bool Green(Color c) => c.G > 200 && c.R < 60 && c.B < 60;
+    private static bool Blue(Color c) => c.B > 150 && c.B - c.R > 60 && c.B - c.G > 60;
+
+    private static int Px(float mm) => (int)(mm / 25.4f * 100);
+
+    // libgdiplus draws texts and pictures ignoring the page unit (millimetres), unlike Windows GDI+; it honours it for
+    // lines and rectangles. So the GDI+ path is checked here for what it prints and its frames, and placement in
+    // millimetres through the Skia path, which the kiosk prints with.
+
+    [Fact]
+    public void Render_PrintsShownPrintableTemplatesWithTheirData()
+    {
+        var design = CreateDesign();
+        var image = design.Render(Data(), false, false, false);
+
+        Assert.Equal(new Size(400, 300), image.Size);
+        Assert.NotEqual(Rectangle.Empty, Ink(image, Red, Everywhere));
+        Assert.NotEqual(Rectangle.Empty, Ink(image, Yellow, Everywhere));
+        Assert.NotEqual(Rectangle.Empty, Ink(image, Dark, Everywhere));
+        Assert.Equal(Rectangle.Empty, Ink(image, Green, Everywhere));
+        Assert.Equal(Rectangle.Empty, Ink(image, Blue, Everywhere));
+
+        design.PrintLandscape = true;
+        Assert.Equal(new Size(300, 400), design.Render(Data(), false, false, false).Size);
+    }
+
+    [Fact]
+    public void Render_DataByBoundIdentifierOrOwnIdentifier()
+    {
+        var design = CreateDesign();
+        design.PrintTemplates.RemoveAll(x => x is LabelTemplate && x is not InputTemplate);
+
+        Assert.NotEqual(Rectangle.Empty, Ink(design.Render(Data(), false, false, false), Yellow, Everywhere));
+        var selfBound = design.Render(Data("kPrintInput", "kPrintCam"), false, false, true);
+        Assert.NotEqual(Rectangle.Empty, Ink(selfBound, Dark, Everywhere));
+        Assert.NotEqual(Rectangle.Empty, Ink(selfBound, Yellow, Everywhere));
+        var wrongKeys = design.Render(Data(), false, false, true);
+        Assert.Equal(Rectangle.Empty, Ink(wrongKeys, Dark, Everywhere));
+        Assert.Equal(Rectangle.Empty, Ink(wrongKeys, Yellow, Everywhere));
+    }
+
+    [Fact]
+    public void RenderWithSkia_PlacesTextsAndPicturesInMillimetres()
+    {
+        var image = CreateDesign().RenderWithSkia(Data(), false, false, false);
+
+        Assert.Equal(new Size(400, 300), image.Size);
+        Assert.Equal(Rectangle.FromLTRB(Px(5), Px(60), Px(25), Px(70)), Ink(image, Red, Everywhere), new RectangleTolerance(2));
+        Assert.Equal(Rectangle.FromLTRB(Px(70), Px(55), Px(90), Px(55 + 20 / (16f / 9f))), Ink(image, Yellow, Everywhere), new RectangleTolerance(2));
+        Assert.Equal(Rectangle.Empty, Ink(image, Green, Everywhere));
+
+        // Texts centred on their location; 20 pt are about 7 mm (28 px), so a capital is about 20 px high
+        foreach (var (area, y) in new[] { (LabelArea, 20f), (InputArea, 50f) })
+        {
+            var text = Ink(image, Dark, area);
+            Assert.InRange(text.Left + text.Width / 2, Px(50) - 4, Px(50) + 4);
+            Assert.InRange(text.Top + text.Height / 2, Px(y) - 4, Px(y) + 4);
+            Assert.InRange(text.Height, 15, 30);
+        }
+    }
+
+    [Fact]
+    public void RenderWithSkia_SameFramesAsRender()
+    {
+        var design = CreateDesign();
+        var gdi = design.Render(Data(), false, true, false);
+        var skia = design.RenderWithSkia(Data(), false, true, false);
+
+        // The input field's frame: 80 x 10 mm around 50/50 mm
+        var frame = new Rectangle(Px(10) - 3, Px(45) - 3, Px(80) + 6, Px(10) + 6);
+        Assert.Equal(Ink(gdi, Red, frame), Ink(skia, Red, frame), new RectangleTolerance(2));
+        Assert.Equal(Rectangle.FromLTRB(Px(10), Px(45), Px(90), Px(55)), Ink(skia, Red, frame), new RectangleTolerance(2));
+        Assert.Equal(Rectangle.Empty, Ink(design.RenderWithSkia(Data(), false, false, false), Blue, Everywhere));
+    }
+
+    [Fact]
+    public void CutJob_PrimeraHeaderAndHpglMovedByTheCutline()
+    {
+        var hpgl = Path.Combine(_folder.Root, "schnitt.plt");
+        File.WriteAllText(hpgl, "IN;PU0,0;PD1000,0;PD1000,500;");
+        var design = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), UseHpgl = true, HPGLPath = hpgl };
+        // 1000 HPGL units are 25 mm: a cutline 25 mm wide is not scaled
+        design.PrintTemplates.Add(new CutlineTemplate { Identifier = "kCut", Show = true, HPGLPath = hpgl, Location = new PointF(10, 5), Size = new SizeF(25, 12.5f) });
+
+        var jobs = design.GetCutJobs();
+
+        Assert.Equal(2, jobs.Count);
+        byte[] header = jobs[0][..16];
+        Assert.Equal(new byte[] { 0x1B, 0x2A, 0x12, 0x0C, 0x40, 0x01, 0x2C, 0x01, 0x90, 0, 0, 0, 0, 0, 0 }, header[..15]);
+        Assert.Equal((byte)header[..15].Sum(b => b), header[15]);
+        Assert.Equal("IN;PU0,0;PD984,0;PD984,492;PU0,0;EX;", Encoding.ASCII.GetString(jobs[0][16..]));
+        Assert.Equal(header, jobs[1][..16]);
+        Assert.Equal("IN;PU394,197;PD1378,197;PD1378,689;PU0,0;EX;", Encoding.ASCII.GetString(jobs[1][16..]));
+
+        design.UseHpgl = false;
+        Assert.Single(design.GetCutJobs());
+    }
+
+    private class RectangleTolerance : IEqualityComparer<Rectangle>
+    {
+        private readonly int _pixels;
+        public RectangleTolerance(int pixels) => _pixels = pixels;
+        public bool Equals(Rectangle a, Rectangle b) =>
+            Math.Abs(a.Left - b.Left) <= _pixels && Math.Abs(a.Top - b.Top) <= _pixels &&
+            Math.Abs(a.Right - b.Right) <= _pixels && Math.Abs(a.Bottom - b.Bottom) <= _pixels;
+        public int GetHashCode(Rectangle r) => 0;
+    }
+}
