@@ -131,6 +131,11 @@ namespace ElveZo
 
                     return true; // Return true um Standard-Verhalten zu verhindern
                 }
+                // Countdown oder Aufnahme läuft bereits: ein erneuter Druck startet keinen zweiten Countdown
+                if (IsInPreview)
+                {
+                    return true;
+                }
 
                 // Hauptfenster
                 if (System.Windows.Application.Current.MainWindow is MainWindow window)
@@ -224,6 +229,18 @@ namespace ElveZo
                         {
                             return;
                         }
+                    }
+
+                    // Die Funktion des Knopfs: keine, nur Vorschau (ohne Countdown) oder Drucken mit Countdown
+                    var function = ((ImageButtonTemplate)buttonTemplate.First()).Function;
+                    if (function == ButtonFunctions.None)
+                    {
+                        return;
+                    }
+                    if (function == ButtonFunctions.RenderPreview)
+                    {
+                        Render();
+                        return;
                     }
 
                     IsInPreview = true;
@@ -1014,6 +1031,9 @@ namespace ElveZo
             // Loading UI anzeigen (Dispatcher-Operation entfernt für bessere Performance)
             this.Loading(true);
 
+            // Die Eingaben werden hier auf dem UI-Thread gelesen, bevor die Arbeit ihn verlässt
+            var inputData = GetInputData();
+
             // Hochauflösendes Drucken im off-UI-Thread
             _ = Task.Run(async () =>
             {
@@ -1025,12 +1045,12 @@ namespace ElveZo
                 // passed in is printed.
                 if (_preparedHighResImages.Count > 0)
                 {
-                    printImage = RenderWithPreparedImages();
+                    printImage = RenderWithPreparedImages(inputData);
                 }
                 else
                 {
                     // Live-Aufnahme für hochauflösendes Rendering
-                    printImage = CaptureHighResAndRender();
+                    printImage = CaptureHighResAndRender(inputData);
                 }
 
                 // Fallback für Rendering
@@ -1067,27 +1087,12 @@ namespace ElveZo
             });
         }
 
-        private Image? RenderWithPreparedImages()
+        private Image? RenderWithPreparedImages(Dictionary<string, object> inputData)
         {
             try
             {
-                var idMapping = CreateDisplayToPrintMapping();
-                // Daten sammeln
-                var data = new Dictionary<string, object>();
-                foreach (var kvp in Elements)
-                {
-                    if (kvp.Key is InputTemplate inputTemplate)
-                    {
-                        if (kvp.Value is System.Windows.Controls.TextBox textBox)
-                        {
-                            string? printId;
-                            var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out printId) ? printId : inputTemplate.Identifier;
-
-                            if (!data.ContainsKey(identifier))
-                                data.Add(identifier, textBox.Text);
-                        }
-                    }
-                }
+                // Daten sammeln (die Texte wurden auf dem UI-Thread gelesen)
+                var data = new Dictionary<string, object>(inputData);
                 // Keys of _preparedHighResImages are already print identifiers, so they are added
                 // without mapping. An input with the same identifier wins, because it was added
                 // first.
@@ -1115,7 +1120,7 @@ namespace ElveZo
             }
         }
 
-        private Image? CaptureHighResAndRender()
+        private Image? CaptureHighResAndRender(Dictionary<string, object> inputData)
         {
             try
             {
@@ -1123,21 +1128,7 @@ namespace ElveZo
                 // Falls keine Webcams vorhanden sind, direkt rendern und zurückgeben
                 if (Webcams.Count == 0)
                 {
-                    var fallbackData = new Dictionary<string, object>();
-                    foreach (var kvp in Elements)
-                    {
-                        if (kvp.Key is InputTemplate inputTemplate)
-                        {
-                            if (kvp.Value is System.Windows.Controls.TextBox textBox)
-                            {
-                                string? printId;
-                                var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out printId) ? printId : inputTemplate.Identifier;
-
-                                if (!fallbackData.ContainsKey(identifier))
-                                    fallbackData.Add(identifier, textBox.Text);
-                            }
-                        }
-                    }
+                    var fallbackData = new Dictionary<string, object>(inputData);
 
                     return BaseTemplate.RenderWithSkia(fallbackData, true, false, true);
                 }
@@ -1155,21 +1146,7 @@ namespace ElveZo
                 Thread.Sleep(CAMERA_RELEASE_DELAY_MS);
 
                 // Erstelle alle Daten außer den Kameras
-                var data = new Dictionary<string, object>();
-                foreach (var kvp in Elements)
-                {
-                    if (kvp.Key is InputTemplate inputTemplate)
-                    {
-                        if (kvp.Value is System.Windows.Controls.TextBox textBox)
-                        {
-                            string? printId;
-                            var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out printId) ? printId : inputTemplate.Identifier;
-
-                            if (!data.ContainsKey(identifier))
-                                data.Add(identifier, textBox.Text);
-                        }
-                    }
-                }
+                var data = new Dictionary<string, object>(inputData);
                 // Webcam-Einstellungen abrufen
                 var cameraSettings = GeneralOptions.Current?.CameraSettings;
 
@@ -1300,6 +1277,12 @@ namespace ElveZo
                         temp.MouseLeftButtonDown += Handle_ImageButtonClick;
                     }
 
+                    // Der Spiegel des getippten Texts folgt dem Eingabefeld mit dem Fokus
+                    if (temp is System.Windows.Controls.TextBox inputBox)
+                    {
+                        inputBox.GotFocus += (s, e) => TextBoxMirrorManager.Instance.SetSource(inputBox);
+                    }
+
                     // Wenn es ein WebcamTemplate ist, Webcam starten
                     if (template is WebcamTemplate webcamTemplate && temp is System.Windows.Controls.Image imgTemp)
                     {
@@ -1310,6 +1293,26 @@ namespace ElveZo
                 }
             }
         }
+        /// <summary>
+        /// Die Texte der Eingabefelder, nach Druck-Identifier. Muss auf dem UI-Thread laufen.
+        /// </summary>
+        private Dictionary<string, object> GetInputData()
+        {
+            var idMapping = CreateDisplayToPrintMapping();
+            var data = new Dictionary<string, object>();
+            foreach (var kvp in Elements)
+            {
+                if (kvp.Key is InputTemplate inputTemplate && kvp.Value is System.Windows.Controls.TextBox textBox)
+                {
+                    var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out string? printId) ? printId : inputTemplate.Identifier;
+
+                    if (!data.ContainsKey(identifier))
+                        data.Add(identifier, textBox.Text);
+                }
+            }
+            return data;
+        }
+
         private void ClearInputs()
         {
             foreach (var ele in Elements)
