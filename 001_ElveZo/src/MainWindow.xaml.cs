@@ -333,6 +333,7 @@ namespace ElveZo
             LoginOverlay.Visibility = Visibility.Collapsed;
             if (loggedIn)
             {
+                ConfigBackdrop.Visibility = Visibility.Visible;
                 ConfigMenu.Visibility = Visibility.Visible;
                 ConfigOverlay.Visibility = Visibility.Visible;
             }
@@ -346,6 +347,9 @@ namespace ElveZo
                 return;
             }
 
+            // The overlay stays (it keeps Enter from the kiosk) but lets the live display show through
+            ConfigBackdrop.Visibility = Visibility.Collapsed;
+            ConfigMenu.Visibility = Visibility.Collapsed;
             _konfiguration = new Konfiguration(this) { TopMost = true };
             _konfiguration.FormClosed += (s, args) =>
             {
