@@ -48,7 +48,6 @@ namespace Primera.Print
         public PrintHead PrintHead { get; set; } = new PrintHead();
     }
 
-    public class IP60 : PrimeraPrinter { }
     public class LX500 : PrimeraPrinter { }
     public class LX600 : PrimeraPrinter { }
     public class LX610 : PrimeraPrinter
