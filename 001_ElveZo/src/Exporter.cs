@@ -150,6 +150,16 @@ public class Exporter
         var targetGeneral = Path.Combine(targetBaseDir, "General");
         Directory.CreateDirectory(targetGeneral);
 
+        // Ressourcen kopieren (Unterordner bleibt erhalten, Dateien dürfen auch direkt in Ressourcen liegen)
+        var sourceRessourcen = Path.Combine(sourceDir, "Ressourcen");
+        var targetRessourcen = Path.Combine(targetBaseDir, "Ressourcen");
+        if (Directory.Exists(sourceRessourcen))
+        {
+            // Keeps the Ressourcen subfolder layout; files already present in the target are kept
+            // and not overwritten.
+            CopyDirectory(sourceRessourcen, targetRessourcen);
+        }
+
         GeneralOptions generalOptions;
 
         if (File.Exists(settingsFile))
@@ -159,9 +169,15 @@ public class Exporter
             File.Copy(settingsFile, targetSettingsFile, true);
             try
             {
-                // The imported settings become the current settings, as in the standard import;
-                // any exception falls back to default options.
+                // Die importierten Einstellungen werden die aktuellen, wie beim Standard-Import; ihre Dateien
+                // zeigen auf die kopierten Ressourcen. Bei einem Fehler gelten die Standardeinstellungen.
                 generalOptions = GeneralOptions.Load(targetSettingsFile);
+                generalOptions.MainBackground = UpdateSinglePath(generalOptions.MainBackground, sourceDir, targetRessourcen);
+                generalOptions.ScreenSaver.Pfad = UpdateSinglePath(generalOptions.ScreenSaver.Pfad, sourceDir, targetRessourcen);
+                foreach (var button in new[] { generalOptions.PreviousButtonTemplate, generalOptions.NextButtonTemplate }.Where(x => x != null))
+                {
+                    button.Image = UpdateSinglePath(button.Image, sourceDir, targetRessourcen);
+                }
                 generalOptions.Save().ToList();
             }
             catch
@@ -172,16 +188,6 @@ public class Exporter
         else
         {
             generalOptions = new GeneralOptions();
-        }
-
-        // Ressourcen kopieren (Unterordner bleibt erhalten, Dateien dürfen auch direkt in Ressourcen liegen)
-        var sourceRessourcen = Path.Combine(sourceDir, "Ressourcen");
-        var targetRessourcen = Path.Combine(targetBaseDir, "Ressourcen");
-        if (Directory.Exists(sourceRessourcen))
-        {
-            // Keeps the Ressourcen subfolder layout; files already present in the target are kept
-            // and not overwritten.
-            CopyDirectory(sourceRessourcen, targetRessourcen);
         }
 
         var templates = new List<DesignTemplate>();
@@ -327,8 +333,8 @@ public class Exporter
         }
 
         var target = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Desktop), file);
-        // Throws if a file with this name already exists on the desktop; the temp folder is then
-        // not deleted.
+        // Eine vorhandene Datei wird überschrieben, wie im Speichern-Dialog bestätigt
+        File.Delete(target);
         ZipFile.CreateFromDirectory(sourcePath, target);
         Directory.Delete(sourcePath, true);
 

@@ -190,9 +190,7 @@ namespace ElveZo
                 string variableTarget = Path.Combine(targetDirectory, Path.GetFileName(result.MainBackground));
                 if (File.Exists(variableDirectory))
                 {
-                    // File.Copy does not overwrite, so importing twice into the same
-                    // targetDirectory throws.
-                    File.Copy(variableDirectory, variableTarget);
+                    File.Copy(variableDirectory, variableTarget, true);
                     result.MainBackground = variableTarget;
                 }
             }
@@ -204,7 +202,7 @@ namespace ElveZo
                 
                 if (File.Exists(variableDirectory))
                 {
-                    File.Copy(variableDirectory, variableTarget);
+                    File.Copy(variableDirectory, variableTarget, true);
                     result.ScreenSaver.Pfad = variableTarget;
                 }
             }
@@ -215,7 +213,7 @@ namespace ElveZo
                 string variableTarget = Path.Combine(targetDirectory, Path.GetFileName(result.PreviousButtonTemplate.Image!));
                 if (File.Exists(variableDirectory))
                 {
-                    File.Copy(variableDirectory, variableTarget);
+                    File.Copy(variableDirectory, variableTarget, true);
                     result.PreviousButtonTemplate.Image = variableTarget;
                 }
             }
@@ -226,7 +224,7 @@ namespace ElveZo
                 string variableTarget = Path.Combine(targetDirectory, Path.GetFileName(result.NextButtonTemplate.Image!));
                 if (File.Exists(variableDirectory))
                 {
-                    File.Copy(variableDirectory, variableTarget);
+                    File.Copy(variableDirectory, variableTarget, true);
                     result.NextButtonTemplate.Image = variableTarget;
                 }
             }

@@ -182,6 +182,8 @@ namespace ElveZo {
                 HandleDataChanged(s, e);
             };
             layerControlLabel.DataChanged += (s, e) => {
+                // Neue Ebenen erhalten die Datenquellen; SetLayers behält die Auswahl und meldet keine Änderung
+                layerControlLabel.SetLayers(layerControlDisplay.Layers);
                 UpdatePrintLayers();
                 HandleDataChanged(s, e);
             };
@@ -933,7 +935,7 @@ namespace ElveZo {
             this.sliderPreviousImageTemplate.TabIndex = 8;
             imageTemplate1.Identifier = null;
             imageTemplate1.Image = null;
-            imageTemplate1.Location = ((System.Drawing.PointF)(resources.GetObject("imageTemplate1.Location")));
+            imageTemplate1.Location = new System.Drawing.PointF(0F, 0F);
             imageTemplate1.Name = null;
             imageTemplate1.Scale = 100F;
             imageTemplate1.Show = false;
@@ -955,7 +957,7 @@ namespace ElveZo {
             this.sliderNextImageTemplate.TabIndex = 7;
             imageTemplate2.Identifier = null;
             imageTemplate2.Image = null;
-            imageTemplate2.Location = ((System.Drawing.PointF)(resources.GetObject("imageTemplate2.Location")));
+            imageTemplate2.Location = new System.Drawing.PointF(0F, 0F);
             imageTemplate2.Name = null;
             imageTemplate2.Scale = 100F;
             imageTemplate2.Show = false;
@@ -1949,6 +1951,7 @@ namespace ElveZo {
                             var folder = openFileDialog.FileName;
                             try {
                                 var exporter = Exporter.Import(file, folder);
+                                selectedTemplate = -1;
                                 InitializeView();
                                 MessageBox.Show("Der Import wurde erfolgreich abgeschlossen.", "Importieren", MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }

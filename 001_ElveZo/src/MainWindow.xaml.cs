@@ -34,7 +34,6 @@ namespace ElveZo
         private DesignTemplate _shownDesign;
         private ScreenSaver _screenSaver;
         private bool _idleHandled;
-        private Konfiguration _konfiguration;
         private readonly DispatcherTimer _idleTimer = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(1) };
 
         public MainWindow()
@@ -341,26 +340,23 @@ namespace ElveZo
 
         private void BtnKonfiguration_Click(object sender, RoutedEventArgs e)
         {
-            if (_konfiguration != null)
-            {
-                _konfiguration.Activate();
-                return;
-            }
-
-            // The overlay stays (it keeps Enter from the kiosk) but lets the live display show through
+            // Das Overlay bleibt (es hält Enter vom Kiosk fern), lässt aber die Live-Anzeige durchscheinen
             ConfigBackdrop.Visibility = Visibility.Collapsed;
             ConfigMenu.Visibility = Visibility.Collapsed;
-            _konfiguration = new Konfiguration(this) { TopMost = true };
-            _konfiguration.FormClosed += (s, args) =>
+            var konfiguration = new Konfiguration(this);
+            // Das Kiosk-Fenster ist Besitzer der Konfiguration: sie bleibt davor, was sie öffnet, kommt nach vorn
+            var owner = new System.Windows.Forms.NativeWindow();
+            owner.AssignHandle(new System.Windows.Interop.WindowInteropHelper(this).Handle);
+            konfiguration.FormClosed += (s, args) =>
             {
-                _konfiguration = null;
+                owner.ReleaseHandle();
                 ConfigOverlay.Visibility = Visibility.Collapsed;
                 // Den gespeicherten Stand wieder anzeigen
                 _designs = DesignTemplate.LoadFromDirectory().ToList();
                 ShowHome();
                 UpdateGeneralOptions(GeneralOptions.Current);
             };
-            _konfiguration.Show();
+            konfiguration.Show(owner);
         }
 
         private void BtnHomepageConfig_Click(object sender, RoutedEventArgs e)

@@ -23,6 +23,7 @@ namespace ElveZo
         private string title;
         private string checkboxText;
         private bool showBackgroundRemoval;
+        private bool showDisplaySettings = true;
         private WebcamTemplate template = new WebcamTemplate();
 
         private KonfigurationsModus modus;
@@ -73,6 +74,7 @@ namespace ElveZo
         /// <param name="show"></param>
         public void ShowDisplaySettings(bool show)
         {
+            showDisplaySettings = show;
             cbWebcam.Visible = show;
             lblWebcamSelection.Visible = show;
             cbResolutionSelection.Visible = show;
@@ -283,8 +285,9 @@ namespace ElveZo
             FormsExtension.AddValidation(nudWebcamY, () => chkWebcamShow.Checked && nudWebcamY.Value >= 0 || !chkWebcamShow.Checked, "Die Y Position der Webcam muss größer gleich 0 sein");
             FormsExtension.AddValidation(nudWebcamScale, () => chkWebcamShow.Checked && nudWebcamScale.Value > 0 || !chkWebcamShow.Checked, "Die Skalierung der Webcam muss größer 0 sein");
             // SelectedIndex -1 is never a key, so an unselected or empty camera list fails this
-            // rule.
-            FormsExtension.AddValidation(cbWebcam, () => chkWebcamShow.Checked && videoDevices.ContainsKey(cbWebcam.SelectedIndex) && videoDevices.Count > 0 || !chkWebcamShow.Checked, "Es muss eine korrekte Webcam ausgewählt werden");
+            // rule. It applies only where the camera box is shown; a label's webcam is bound by its
+            // data source.
+            FormsExtension.AddValidation(cbWebcam, () => chkWebcamShow.Checked && videoDevices.ContainsKey(cbWebcam.SelectedIndex) && videoDevices.Count > 0 || !chkWebcamShow.Checked || !showDisplaySettings, "Es muss eine korrekte Webcam ausgewählt werden");
         }
 
         public event EventHandler DataChanged;

@@ -101,6 +101,8 @@ public class DesignTests : IDisposable
 
         string archive = Path.Combine(_folder.Root, "export.zip");
         new Exporter(GeneralOptions.Load(), DesignTemplate.LoadFromDirectory().ToList()).Export(archive);
+        // Exporting again to the same file overwrites it, as the save dialog confirmed
+        new Exporter(GeneralOptions.Load(), DesignTemplate.LoadFromDirectory().ToList()).Export(archive);
         // The design in memory keeps its own paths
         Assert.Equal(design.PreviewImage, DesignTemplate.LoadFromDirectory().Single().PreviewImage);
 
@@ -108,6 +110,8 @@ public class DesignTests : IDisposable
         Directory.Delete(GeneralOptions.SaveLocation, true);
         Directory.CreateDirectory(GeneralOptions.SaveLocation);
         string target = Path.Combine(_folder.Root, "import");
+        Exporter.Import(archive, target);
+        // A second import of the same archive replaces the files
         var imported = Exporter.Import(archive, target);
 
         var importedDesign = DesignTemplate.LoadFromDirectory().Single();
@@ -138,7 +142,10 @@ public class DesignTests : IDisposable
         Directory.CreateDirectory(Path.Combine(source, "Ressourcen", "Bilder"));
         File.WriteAllText(Path.Combine(source, "Ressourcen", "Bilder", "vorschau.png"), "png");
         File.WriteAllText(Path.Combine(source, "Templates", design.Identifier + ".xml"), design.ToXml());
-        File.WriteAllText(Path.Combine(source, "AllgemeineEinstellungen.xml"), new GeneralOptions { DisplayWidth = 1024, ShowTemplateNames = false }.ToXml());
+        File.WriteAllText(Path.Combine(source, "Ressourcen", "Bilder", "main.png"), "png");
+        var messeOptions = new GeneralOptions { DisplayWidth = 1024, ShowTemplateNames = false, MainBackground = "/alt/Ressourcen/Bilder/main.png" };
+        messeOptions.NextButtonTemplate = new ImageTemplate { Image = "/alt/Ressourcen/Bilder/vorschau.png" };
+        File.WriteAllText(Path.Combine(source, "AllgemeineEinstellungen.xml"), messeOptions.ToXml());
         string archive = Path.Combine(_folder.Root, "messe.zip");
         ZipFile.CreateFromDirectory(Path.Combine(_folder.Root, "messe"), archive);
 
@@ -148,8 +155,24 @@ public class DesignTests : IDisposable
         var options = GeneralOptions.Load();
         Assert.Equal(1024, options.DisplayWidth);
         Assert.False(options.ShowTemplateNames);
+        // The general settings' files point at the copied resources, as the designs' do
+        Assert.Equal(Path.Combine(target, "Ressourcen", "Bilder", "main.png"), options.MainBackground);
+        Assert.Equal(Path.Combine(target, "Ressourcen", "Bilder", "vorschau.png"), options.NextButtonTemplate.Image);
         var imported = DesignTemplate.LoadFromDirectory().Single();
         Assert.Equal("Messe", imported.Name);
         Assert.Equal(Path.Combine(target, "Ressourcen", "Bilder", "vorschau.png"), imported.PreviewImage);
+    }
+
+    [Fact]
+    public void FormResources_LoadAsTheEditorAndPreviewReadThem()
+    {
+        // Konfiguration and PreviewForm read these through their ComponentResourceManager in InitializeComponent
+        foreach (var form in new[] { "ElveZo.Konfiguration", "ElveZo.PreviewForm" })
+        {
+            var resources = new System.Resources.ResourceManager(form, typeof(GeneralOptions).Assembly);
+            foreach (System.Collections.DictionaryEntry entry in resources.GetResourceSet(System.Globalization.CultureInfo.InvariantCulture, true, false))
+                Assert.NotNull(entry.Value);
+            Assert.IsType<Icon>(resources.GetObject("$this.Icon"));
+        }
     }
 }

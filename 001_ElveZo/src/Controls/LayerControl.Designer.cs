@@ -17,6 +17,11 @@ namespace ElveZo.Controls
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                // Auch die nicht gewählten Ebenen (ohne Parent) verwerfen, damit ihre Validierungsregeln enden
+                Layers.ForEach(x => ((System.Windows.Forms.Control)x.Control).Dispose());
+            }
             base.Dispose(disposing);
         }
 
