@@ -129,6 +129,10 @@ namespace ElveZo
 
         public static void AddWarning(this Grid grid, string text, System.Windows.Point position)
         {
+            // Ein leerer Text (z.B. der Status eines bereiten Druckers) ist keine Warnung
+            if (string.IsNullOrWhiteSpace(text))
+                return;
+
             var warning = new Warning(text)
             {
                 Margin = new System.Windows.Thickness(position.X, position.Y, 0, 0)

@@ -136,15 +136,7 @@ namespace ElveZo
 
         private void Abort_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            var parent = FindTemplateControlParent();
-            if (parent != null)
-            {
-                // The parent's preview state is reset before removal, so a new preview can be
-                // opened.
-                parent._previewOverlay = null;
-                parent.IsInPreview = false;
-            }
-            RemoveFromParent();
+            CancelRender();
         }
         private void Print_Click(object sender, System.Windows.RoutedEventArgs e)
         {
@@ -161,7 +153,8 @@ namespace ElveZo
         }
 
         /// <summary>
-        /// Unlike Abort, this also discards the parent's prepared high-resolution images.
+        /// Resets the parent's preview state before removal, so a new preview can be opened, and
+        /// discards the parent's prepared high-resolution images, so no later print takes them.
         /// </summary>
         public void CancelRender()
         {

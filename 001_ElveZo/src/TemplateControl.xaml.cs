@@ -48,7 +48,7 @@ namespace ElveZo
         public Dictionary<Template, UIElement> Elements { get; set; } = new();
         internal Dictionary<string, Bitmap> _preparedHighResImages = new();
         private DateTime _lastPreviewEnterTime = DateTime.MinValue;
-        public struct WebcamData
+        public class WebcamData
         {
             public WebcamCapture Source { get; set; }
             public WriteableBitmap Bitmap { get; set; }
@@ -271,25 +271,37 @@ namespace ElveZo
         }
 
         /// <summary>
-        /// Erstellt eine Zuordnung zwischen Display- und Print-Template-IDs basierend auf der Reihenfolge gleicher Template-Typen
+        /// Erstellt eine Zuordnung zwischen Display- und Print-Template-IDs über die Datenquelle der Print-Templates, sonst basierend auf der Reihenfolge gleicher Template-Typen
         /// </summary>
         private Dictionary<string, string> CreateDisplayToPrintMapping()
         {
-            // Display and print templates are paired by type and by their position within that
-            // type. Example: display holds [Input A, Webcam W, Input B] and print holds [Input P,
-            // Input Q]. Then A maps to P and B maps to Q. W is unmapped and keeps its own
-            // identifier. Surplus entries on either side stay unmapped, and pairs with an empty
-            // identifier are skipped.
+            // A print template whose BoundIdentifier (its data source in Konfiguration) names a
+            // display template takes that template's data. The other display and print templates
+            // are paired by type and by their position within that type. Example: display holds
+            // [Input A, Webcam W, Input B] and print holds [Input P, Input Q] without sources.
+            // Then A maps to P and B maps to Q. W is unmapped and keeps its own identifier.
+            // Surplus entries on either side stay unmapped, and pairs with an empty identifier
+            // are skipped.
             var mapping = new Dictionary<string, string>();
+
+            // Druckelemente mit Datenquelle
+            var displayIds = BaseTemplate.DisplayTemplates.Select(x => x.Identifier).ToList();
+            var boundPrintTemplates = BaseTemplate.PrintTemplates.Where(x => x is IBoundTemplate bound && !string.IsNullOrEmpty(bound.BoundIdentifier) && displayIds.Contains(bound.BoundIdentifier)).ToList();
+            foreach (var printTemplate in boundPrintTemplates)
+            {
+                mapping[((IBoundTemplate)printTemplate).BoundIdentifier] = printTemplate.Identifier;
+            }
 
             // Group Display-Templates by type and track their index within each type
             var displayTemplatesByType = BaseTemplate.DisplayTemplates
+                .Where(x => string.IsNullOrEmpty(x.Identifier) || !mapping.ContainsKey(x.Identifier))
                 .Select((t, i) => new { Template = t, Index = i })
                 .GroupBy(x => x.Template.GetType())
                 .ToDictionary(g => g.Key, g => g.OrderBy(x => x.Index).ToList());
 
             // Group Print-Templates by type and track their index within each type
             var printTemplatesByType = BaseTemplate.PrintTemplates
+                .Except(boundPrintTemplates)
                 .Select((t, i) => new { Template = t, Index = i })
                 .GroupBy(x => x.Template.GetType())
                 .ToDictionary(g => g.Key, g => g.OrderBy(x => x.Index).ToList());
@@ -758,20 +770,9 @@ namespace ElveZo
             // Cache vorbereiten
             this._preparedHighResImages.Clear();
             var idMapping = CreateDisplayToPrintMapping();
-            var data = new Dictionary<string, object>();
 
             // Text-Daten sammeln
-            foreach (var kvp in Elements)
-            {
-                if (kvp.Key is InputTemplate inputTemplate && kvp.Value is System.Windows.Controls.TextBox textBox)
-                {
-                    string? printId;
-                    var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out printId) ? printId : inputTemplate.Identifier;
-
-                    if (!data.ContainsKey(identifier))
-                        data.Add(identifier, textBox.Text);
-                }
-            }
+            var data = GetInputData();
             // Verwende vorbereitete Kameras und erfasse High-Res Snapshots
             if (preparedCaptures != null && preparedCaptures.Count > 0)
             {
@@ -869,7 +870,7 @@ namespace ElveZo
                 if (ele.Key.GetType() == typeof(InputTemplate))
                 {
                     hasInput = true;
-                    if (!string.IsNullOrWhiteSpace(((System.Windows.Controls.TextBox)ele.Value).Text))
+                    if (!string.IsNullOrWhiteSpace(((System.Windows.Controls.TextBox)ele.Value).Text) && (((System.Windows.Controls.TextBox)ele.Value).Tag as string) != "placeholder")
                     {
                         inputEmpty = false;
                     }
@@ -885,7 +886,7 @@ namespace ElveZo
             }
 
             // Rendering runs on a dedicated thread. The overlay is built back on the UI thread; a
-            // cancelled or failed render only clears the loading state.
+            // cancelled render only clears the loading state, a failed one the preview state too.
             renderThread = new Thread(() =>
             {
                 try
@@ -915,8 +916,10 @@ namespace ElveZo
                 }
                 catch (Exception ex)
                 {
+                    // Nach einem Fehler nimmt das Design Enter wieder an
                     WPFExtension.InvokeIfRequired(this, () =>
                     {
+                        IsInPreview = false;
                         Loading(false);
                     });
                     return;
@@ -931,30 +934,21 @@ namespace ElveZo
             this.IsInPreview = true;
             Loading(true);
             // Same data assembly as the prepared path, but webcam images come from the live
-            // WebcamCache. The first value for each print identifier wins.
+            // WebcamCache. The first value for each print identifier wins, and the print after
+            // this preview takes the same pictures.
             var idMapping = CreateDisplayToPrintMapping();
-            var data = new Dictionary<string, object>();
-            foreach (var kvp in Elements)
-            {
-                if (kvp.Key is InputTemplate inputTemplate)
-                {
-                    if (kvp.Value is System.Windows.Controls.TextBox textBox)
-                    {
-                        string? printId;
-                        var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out printId) ? printId : inputTemplate.Identifier;
-
-                        if (!data.ContainsKey(identifier))
-                            data.Add(identifier, textBox.Text);
-                    }
-                }
-            }
+            var data = GetInputData();
+            this._preparedHighResImages.Clear();
             foreach (var cachedFrame in WebcamCache)
             {
                 string? printId;
                 var identifier = idMapping.TryGetValue(cachedFrame.Key, out printId) ? printId : cachedFrame.Key;
 
                 if (!data.ContainsKey(identifier))
-                    data.Add(identifier, cachedFrame.Value);
+                {
+                    _preparedHighResImages[identifier] = (Bitmap)cachedFrame.Value.Clone();
+                    data.Add(identifier, _preparedHighResImages[identifier]);
+                }
             }
             // As above, a render already in progress makes this call a no-op apart from the
             // loading state set at the top.
@@ -976,7 +970,7 @@ namespace ElveZo
                 if (ele.Key.GetType() == typeof(InputTemplate))
                 {
                     hasInput = true;
-                    if (!string.IsNullOrWhiteSpace(((System.Windows.Controls.TextBox)ele.Value).Text))
+                    if (!string.IsNullOrWhiteSpace(((System.Windows.Controls.TextBox)ele.Value).Text) && (((System.Windows.Controls.TextBox)ele.Value).Tag as string) != "placeholder")
                     {
                         inputEmpty = false;
                     }
@@ -1012,7 +1006,12 @@ namespace ElveZo
                 }
                 catch (Exception ex)
                 {
-                    WPFExtension.InvokeIfRequired(this, () => Loading(false));
+                    // Nach einem Fehler nimmt das Design Enter wieder an
+                    WPFExtension.InvokeIfRequired(this, () =>
+                    {
+                        IsInPreview = false;
+                        Loading(false);
+                    });
                     return;
                 }
             });
@@ -1306,8 +1305,9 @@ namespace ElveZo
                 {
                     var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out string? printId) ? printId : inputTemplate.Identifier;
 
+                    // Ein Platzhalter ist kein eingegebener Text
                     if (!data.ContainsKey(identifier))
-                        data.Add(identifier, textBox.Text);
+                        data.Add(identifier, (textBox.Tag as string) == "placeholder" ? string.Empty : textBox.Text);
                 }
             }
             return data;
@@ -1513,12 +1513,14 @@ namespace ElveZo
         {
             if (Webcams.TryGetValue(identifier, out var wd))
             {
-                // SignalToStop is used here instead of the blocking Stop. The source is forgotten
-                // right away, and frames still in flight find no entry in Source_NewFrame and are
-                // ignored.
+                // SignalToStop ends the capture loop at once; the blocking Stop, which frees the
+                // device, runs in the background, since the capture thread may be waiting on this
+                // thread. The source is forgotten right away, and frames still in flight find no
+                // entry in Source_NewFrame and are ignored.
                 wd.Image.Source = null;
                 wd.Source.SignalToStop();
                 Webcams.Remove(identifier);
+                Task.Run(() => wd.Source.Stop());
             }
         }
 
@@ -1789,11 +1791,12 @@ namespace ElveZo
                 // Live Preview aktualisieren
                 WPFExtension.InvokeIfRequired(wd.Image, () =>
                 {
-                    if (wd.Image.Source == null)
+                    // Bis zum ersten Bild zeigt das Image den Lade-Platzhalter
+                    if (wd.Image.Source != wd.Bitmap)
                         wd.Image.Source = wd.Bitmap;
 
                     // update WriteableBitmap
-                    if (bmp.Width != wd.Bitmap.Width || bmp.Height != wd.Bitmap.Height)
+                    if (bmp.Width != wd.Bitmap.Width || bmp.Height != wd.Bitmap.Height || bmp.PixelFormat.Convert() != wd.Bitmap.Format)
                     {
                         var palette = new List<System.Windows.Media.Color>();
                         foreach (var color in bmp.Palette.Entries)

@@ -166,6 +166,8 @@ public class RenderTests : IDisposable
         var design = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), UseHpgl = true, HPGLPath = hpgl };
         // 1000 HPGL units are 25 mm: a cutline 25 mm wide is not scaled
         design.PrintTemplates.Add(new CutlineTemplate { Identifier = "kCut", Show = true, HPGLPath = hpgl, Location = new PointF(10, 5), Size = new SizeF(25, 12.5f) });
+        // A hidden cutline is not printed, so it is not cut either
+        design.PrintTemplates.Add(new CutlineTemplate { Identifier = "kHiddenCut", Show = false, HPGLPath = hpgl, Location = new PointF(50, 50), Size = new SizeF(25, 12.5f) });
 
         var jobs = design.GetCutJobs();
 

@@ -33,6 +33,10 @@ namespace ElveZo.Libraries
                     status.IsPaperJammed = errorState == 8;
                     status.HasError = errorState == 7 || errorState >= 10 || printerStatus == 6;
 
+                    // PrinterStatus: 1 Sonstiges, 2 Unbekannt, 3 Bereit, 4 Druckt, 5 Aufwärmen, 6 Angehalten, 7 Offline
+                    var statusTexts = new[] { "Unbekannt", "Sonstiges", "Unbekannt", "Bereit", "Druckt", "Aufwärmen", "Druck angehalten", "Offline" };
+                    status.StatusMessage = workOffline ? "Offline" : statusTexts[printerStatus >= 0 && printerStatus < statusTexts.Length ? printerStatus : 0];
+
                     if (status.IsTonerLow) status.Warnings.Add("Tinte/Toner niedrig");
                     if (status.IsOutOfPaper) status.Warnings.Add("Kein Material");
                     if (status.IsPaperJammed) status.Warnings.Add("Papierstau");

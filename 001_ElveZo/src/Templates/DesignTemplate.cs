@@ -295,7 +295,8 @@ namespace ElveZo.Templates
                     document.DefaultPageSettings.PaperSize = PaperSize;
                 if (Resolution != null)
                     document.DefaultPageSettings.PrinterResolution = Resolution;
-                document.DefaultPageSettings.Landscape = PrintLandscape;
+                // Die Seitenausrichtung folgt dem gedrehten Bild
+                document.DefaultPageSettings.Landscape = PrintLandscape != PrintRotate90Degrees;
                 document.DefaultPageSettings.Margins = new Margins(0, 0, 0, 0);
                 document.OriginAtMargins = false;
                 document.PrintPage += (sender, e) =>
@@ -313,7 +314,7 @@ namespace ElveZo.Templates
         }
 
         /// <summary>
-        /// Die Primera-Schneideaufträge: die HPGL-Datei des Designs und jede Schnittlinie des Etiketts an ihrer Position.
+        /// Die Primera-Schneideaufträge: die HPGL-Datei des Designs und jede sichtbare Schnittlinie des Etiketts an ihrer Position.
         /// </summary>
         public List<byte[]> GetCutJobs()
         {
@@ -326,7 +327,7 @@ namespace ElveZo.Templates
                 jobs.Add(HpglParser.CreatePrimeraCutJob(File.ReadAllText(HPGLPath), widthInches, heightInches));
             }
 
-            foreach (var cutline in PrintTemplates.OfType<CutlineTemplate>())
+            foreach (var cutline in PrintTemplates.OfType<CutlineTemplate>().Where(x => x.Show))
             {
                 var content = cutline.GetScaledHpglContent();
                 if (!string.IsNullOrEmpty(content))
