@@ -37,18 +37,10 @@ namespace ElveZo
             System.Windows.Forms.Application.EnableVisualStyles();
             Logger.CleanupOldLogs();
             Definitions.Initialize();
-            _ = GeneralOptions.Current;
 
             // Lizenz prüfen, bevor das Hauptfenster benutzbar ist
             _manager = new Manager(ElveZoDefinitions.SOFTWARE_NAME, Konfiguration.LizenzRegistryKey);
-            try
-            {
-                await _manager.ValidateAsync();
-            }
-            catch (Exception ex)
-            {
-                ErrorHandler.Run(ex);
-            }
+            await ValidateLicenseAsync();
 
             if (!_manager.IsValid)
             {
@@ -60,6 +52,8 @@ namespace ElveZo
                     Shutdown();
                     return;
                 }
+                // Nach der Aktivierung gilt der Stand des Servers, wie beim Start
+                await ValidateLicenseAsync();
             }
 
             if (_manager.ShouldSendHeartbeat() && await _manager.SendHeartbeatAsync())
@@ -78,6 +72,21 @@ namespace ElveZo
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             window.Show();
             window.PrüfeLizenzFeatures();
+        }
+
+        /// <summary>
+        /// Prüft die Lizenz gegen den Server; ein Fehler wird gemeldet und die Lizenz bleibt, wie der Manager sie bewertet.
+        /// </summary>
+        private static async System.Threading.Tasks.Task ValidateLicenseAsync()
+        {
+            try
+            {
+                await _manager.ValidateAsync();
+            }
+            catch (Exception ex)
+            {
+                ErrorHandler.Run(ex);
+            }
         }
     }
 }

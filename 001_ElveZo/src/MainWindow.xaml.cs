@@ -34,6 +34,7 @@ namespace ElveZo
         private DesignTemplate _shownDesign;
         private ScreenSaver _screenSaver;
         private bool _idleHandled;
+        private uint _lastInputTime;
         private readonly DispatcherTimer _idleTimer = new DispatcherTimer() { Interval = TimeSpan.FromSeconds(1) };
 
         public MainWindow()
@@ -176,10 +177,11 @@ namespace ElveZo
             TickerCanvas.Visibility = Visibility.Visible;
             TickerCanvas.Width = DisplayWidth;
             TickerCanvas.Height = settings.Height;
-            if (settings.TransparentBackground)
+            // Wie in der Vorschau der Startseiten-Einstellungen: der Verlauf (mit weißer Schrift) vor der Transparenz
+            if (settings.UseGradientStyle)
+                TickerCanvas.Background = new LinearGradientBrush(Color.FromRgb(102, 126, 234), Color.FromRgb(118, 75, 162), 0);
+            else if (settings.TransparentBackground)
                 TickerCanvas.Background = Brushes.Transparent;
-            else if (settings.UseGradientStyle)
-                TickerCanvas.Background = new LinearGradientBrush(Color.FromArgb(0, background.R, background.G, background.B), background, 90);
             else
                 TickerCanvas.Background = new SolidColorBrush(background);
 
@@ -188,7 +190,7 @@ namespace ElveZo
             TickerText.FontSize = settings.FontSize;
             TickerText.FontWeight = settings.Bold ? FontWeights.Bold : FontWeights.Normal;
             TickerText.FontStyle = settings.Italic ? FontStyles.Italic : FontStyles.Normal;
-            TickerText.Foreground = new SolidColorBrush(Color.FromArgb(settings.FontColor.A, settings.FontColor.R, settings.FontColor.G, settings.FontColor.B));
+            TickerText.Foreground = settings.UseGradientStyle ? Brushes.White : new SolidColorBrush(Color.FromArgb(settings.FontColor.A, settings.FontColor.R, settings.FontColor.G, settings.FontColor.B));
             TickerText.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
             Canvas.SetTop(TickerText, (settings.Height - TickerText.DesiredSize.Height) / 2);
 
@@ -252,11 +254,14 @@ namespace ElveZo
 
         #region Screen saver
 
-        private uint GetIdleMilliseconds()
+        /// <summary>
+        /// Zeitpunkt der letzten Eingabe (Environment.TickCount); ohne Auskunft gilt jetzt als Eingabe.
+        /// </summary>
+        private uint GetLastInputTime()
         {
             var info = new LASTINPUTINFO();
             info.cbSize = (uint)Marshal.SizeOf(info);
-            return GetLastInputInfo(ref info) ? (uint)Environment.TickCount - info.dwTime : 0;
+            return GetLastInputInfo(ref info) ? info.dwTime : (uint)Environment.TickCount;
         }
 
         /// <summary>
@@ -265,9 +270,12 @@ namespace ElveZo
         /// </summary>
         private void IdleTimer_Tick(object sender, EventArgs e)
         {
-            uint idle = GetIdleMilliseconds();
-            if (idle < 1000)
+            // Eine Eingabe seit dem letzten Tick, auch wenn der Tick verspätet kommt
+            uint lastInput = GetLastInputTime();
+            uint idle = (uint)Environment.TickCount - lastInput;
+            if (lastInput != _lastInputTime)
             {
+                _lastInputTime = lastInput;
                 _idleHandled = false;
                 HideScreenSaver();
                 return;

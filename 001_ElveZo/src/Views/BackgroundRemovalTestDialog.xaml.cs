@@ -17,6 +17,7 @@ public partial class BackgroundRemovalTestDialog : Window
     private readonly GeneralOptions _generalOptions;
     private Bitmap _processedBitmap;
     private bool _isProcessing;
+    private readonly int _originalThreshold;
 
     public BackgroundRemovalTestDialog(Bitmap originalBitmap, GeneralOptions generalOptions)
     {
@@ -25,6 +26,7 @@ public partial class BackgroundRemovalTestDialog : Window
         _originalBitmap = originalBitmap;
         // A null argument falls back to the shared GeneralOptions.Current instance.
         _generalOptions = generalOptions ?? GeneralOptions.Current;
+        _originalThreshold = _generalOptions.OnnxBackgroundThreshold;
 
         // Threshold-Control ausblenden wenn nur remBG verwendet wird
         pnlThresholdControl.Visibility = _generalOptions.UseOnnxBackgroundRemoval
@@ -77,8 +79,8 @@ public partial class BackgroundRemovalTestDialog : Window
         try
         {
             var threshold = (int)sliderThreshold.Value;
-            // Writes to the options object itself, so the value stays changed even after Cancel
-            // unless the caller reloads.
+            // Writes to the options object itself, which the remover reads; closing without
+            // Apply restores the previous value (OnClosed).
             _generalOptions.OnnxBackgroundThreshold = threshold;
 
             var remover = BackgroundRemoverFactory.CreateFromSettings();
@@ -122,7 +124,8 @@ public partial class BackgroundRemovalTestDialog : Window
 
     private void BtnApply_Click(object sender, RoutedEventArgs e)
     {
-        // Einstellungen speichern (Threshold wurde bereits live gesetzt)
+        // Einstellungen mit dem angezeigten Schwellwert speichern
+        _generalOptions.OnnxBackgroundThreshold = (int)sliderThreshold.Value;
         _generalOptions.Save().ToList();
         _generalOptions.RefreshCache();
         DialogResult = true;
@@ -137,6 +140,10 @@ public partial class BackgroundRemovalTestDialog : Window
 
     protected override void OnClosed(EventArgs e)
     {
+        if (DialogResult != true)
+        {
+            _generalOptions.OnnxBackgroundThreshold = _originalThreshold;
+        }
         _processedBitmap?.Dispose();
         base.OnClosed(e);
     }

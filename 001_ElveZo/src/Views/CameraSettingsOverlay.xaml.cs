@@ -464,8 +464,8 @@ namespace ElveZo.Views
                 if (indWhiteBalance != null)
                 {
                     bool supported = false;
-                    if (results.ContainsKey("AutoWB")) supported = results["AutoWB"];
-                    if (!supported && results.ContainsKey("WhiteBalance")) supported = results["WhiteBalance"];
+                    if (results.ContainsKey("AutoWhiteBalance")) supported = results["AutoWhiteBalance"];
+                    if (!supported && results.ContainsKey("WhiteBalanceTemperature")) supported = results["WhiteBalanceTemperature"];
                     SetIndicator(indWhiteBalance, supported);
                 }
             });
@@ -864,9 +864,8 @@ namespace ElveZo.Views
 
                 if (result == true)
                 {
-                    // Reload settings after background removal test
-                    _generalOptions = GeneralOptions.Load();
-                    LoadCameraSettings();
+                    // Den übernommenen Schwellwert anzeigen; die übrigen, noch nicht übernommenen Einstellungen bleiben
+                    sliderThreshold.Value = _generalOptions.OnnxBackgroundThreshold;
                 }
 
                 // The bitmap is disposed only on the normal path; an exception thrown by the

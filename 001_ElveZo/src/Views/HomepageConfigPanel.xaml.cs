@@ -446,9 +446,10 @@ namespace ElveZo.Views
 
             _options.ScreenSaver.Show = chkScreensaverEnabled.IsChecked ?? false;
 
-            // Video aus ToolTip holen (wo der Pfad gespeichert wurde)
+            // Video aus ToolTip holen (wo der Pfad gespeichert wurde); nur ein hier gewähltes Video
+            // ändert Pfad und Modus, ein in der Konfiguration gewähltes Bild bleibt ein Bild
             string? videoPath = txtScreensaverVideo.ToolTip as string;
-            if (!string.IsNullOrWhiteSpace(videoPath))
+            if (!string.IsNullOrWhiteSpace(videoPath) && videoPath != _options.ScreenSaver.Pfad)
             {
                 _options.ScreenSaver.Pfad = videoPath;
                 _options.ScreenSaver.Modus = BackgroundModus.Film;
