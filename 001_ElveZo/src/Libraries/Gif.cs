@@ -72,7 +72,8 @@ namespace ElveZo.Libraries
 
                         frames.Add(new GifFrame
                         {
-                            Delay = BitConverter.ToInt32(img.GetPropertyItem(0x5100).Value, i * 4) * 10,
+                            // Ohne Verzögerungsangabe (0x5100) folgt das nächste Bild sofort
+                            Delay = Array.IndexOf(img.PropertyIdList, 0x5100) >= 0 ? BitConverter.ToInt32(img.GetPropertyItem(0x5100).Value, i * 4) * 10 : 0,
                             Image = new Bitmap(img),
                             Raw = raw
                         });
@@ -86,7 +87,8 @@ namespace ElveZo.Libraries
                         PixelFormat = img.PixelFormat,
                         Palette = img.Palette,
                         Frames = frames,
-                        IsLooped = !(BitConverter.ToInt16(img.GetPropertyItem(0x5101).Value, 0) == 1)
+                        // Ohne Angabe der Wiederholungen (0x5101, z.B. ein statisches GIF) wird nicht wiederholt
+                        IsLooped = Array.IndexOf(img.PropertyIdList, 0x5101) >= 0 && !(BitConverter.ToInt16(img.GetPropertyItem(0x5101).Value, 0) == 1)
                     };
                 }
             }

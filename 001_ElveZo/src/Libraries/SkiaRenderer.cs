@@ -45,9 +45,9 @@ namespace ElveZo.Libraries
 
             try
             {
-                // The GDI+ buffer is unpremultiplied ARGB but this info declares Premul, so the
-                // bytes are copied as they are and no alpha conversion happens.
-                var info = new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Bgra8888, SKAlphaType.Premul);
+                // The GDI+ buffer is unpremultiplied ARGB and this info declares it so; the bytes
+                // are copied as they are and Skia converts the alpha when it draws.
+                var info = new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul);
                 var skBitmap = new SKBitmap(info);
 
                 // Copy pixel data

@@ -72,9 +72,8 @@ namespace ElveZo.Templates
                         gif = (Bitmap)ImageExtensions.Scale(gif, scale);
                     }
 
-                    // Drucker-DPI für korrekte physische Größe setzen
-                    float printDpi = options.TargetDPIX > 0 ? options.TargetDPIX : 96f;
-                    gif.SetResolution(printDpi, printDpi);
+                    // Wie RenderSK: die Pixel der Datei gelten als 96 dpi
+                    gif.SetResolution(96f, 96f);
                 }
                 else if (SizingOptions == ImageSizingOptions.Absolute)
                 {
@@ -94,9 +93,9 @@ namespace ElveZo.Templates
 
                 if (options.ShowBorders)
                 {
-                    // The border uses the pixel width and height of the bitmap in the current page
-                    // unit of g.
-                    g.DrawRectangle(new Pen(new SolidBrush(System.Drawing.Color.Blue), 0.1f), Location.X, Location.Y, gif.Width, gif.Height);
+                    // The border has the size the bitmap is drawn at, in millimetres (the page
+                    // unit of g), from its pixels and resolution.
+                    g.DrawRectangle(new Pen(new SolidBrush(System.Drawing.Color.Blue), 0.1f), Location.X, Location.Y, gif.Width * 25.4f / gif.HorizontalResolution, gif.Height * 25.4f / gif.VerticalResolution);
                 }
 
                 g.DrawImage(gif, Location);
@@ -275,11 +274,13 @@ namespace ElveZo.Templates
                     {
                         if (Scale > 0)
                         {
-                            // NaN means auto size in WPF, so the GIF keeps its natural size here
-                            // and the Scale percentage itself is not applied to the element.
-                            img.Width = double.NaN;
-                            img.Height = double.NaN;
-                            img.Stretch = System.Windows.Media.Stretch.Uniform;
+                            // Die Prozent-Skalierung wie bei den übrigen Bildern (unten), mit der Auflösung der Datei
+                            var gif = GifImagePlayers[Identifier].GifImage;
+                            float scaleX = options.ConvertMMToPX ? Scale / (gif.DpiX / options.ToDPI) : Scale;
+                            var size = ImageExtensions.Scale(gif.Size.Width, gif.Size.Height, scaleX * options.Scale);
+                            img.Width = size.Width;
+                            img.Height = size.Height;
+                            img.Stretch = System.Windows.Media.Stretch.Fill;
                         }
                     }
                 }

@@ -268,13 +268,16 @@ namespace ElveZo.Templates
             float prefixFontSize = prefixFont.SizeInPoints * 25.4f / 72f;
             float suffixFontSize = suffixFont.SizeInPoints * 25.4f / 72f;
 
-            // AutoDownscaling: Schriftgröße reduzieren bis Text ins Label passt
+            var fontStyle = printFont.Bold ? SkiaSharp.SKFontStyleWeight.Bold : SkiaSharp.SKFontStyleWeight.Normal;
+            var fontSlant = printFont.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
+
+            // AutoDownscaling: Schriftgröße reduzieren bis Text ins Label passt (gemessen im gezeichneten Schriftschnitt)
             float strokeReduction = 0f;
             // Downscaling needs a positive Width; otherwise the loop could never stop because of
             // the width test.
             if (AutoDownscaling && Width > 0)
             {
-                using (var tf = SkiaSharp.SKTypeface.FromFamilyName(printFont.Name))
+                using (var tf = SkiaSharp.SKTypeface.FromFamilyName(printFont.Name, fontStyle, SkiaSharp.SKFontStyleWidth.Normal, fontSlant))
                 using (var skFont = new SkiaSharp.SKFont(tf, printFontSize))
                 {
                     skFont.MeasureText(labelData, out var measured);
@@ -294,9 +297,6 @@ namespace ElveZo.Templates
             float adjustedSize = Math.Max(0.1f, printFontSize - strokeReduction);
             float adjustedPrefixSize = Math.Max(0.1f, prefixFontSize * factor);
             float adjustedSuffixSize = Math.Max(0.1f, suffixFontSize * factor);
-
-            var fontStyle = printFont.Bold ? SkiaSharp.SKFontStyleWeight.Bold : SkiaSharp.SKFontStyleWeight.Normal;
-            var fontSlant = printFont.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
 
             using (var typeface = SkiaSharp.SKTypeface.FromFamilyName(printFont.Name, fontStyle, SkiaSharp.SKFontStyleWidth.Normal, fontSlant))
             using (var skFont = new SkiaSharp.SKFont(typeface, adjustedSize))
@@ -329,18 +329,33 @@ namespace ElveZo.Templates
                 // Text zeichnen (skaliert)
                 canvas.DrawText(labelData, xPos, yPos, skFont, paint);
 
+                // Grundlinie von Prefix und Suffix: oben, mittig oder unten am Text ausgerichtet, wie im GDI-Pfad
+                float RelativeBaseline(RelativeTextOrientation orientation, float height)
+                {
+                    switch (orientation)
+                    {
+                        case RelativeTextOrientation.Top:
+                            return centerY - textBounds.Height / 2f + height;
+                        case RelativeTextOrientation.Bottom:
+                            return yPos;
+                        default:
+                            return centerY + height / 2f;
+                    }
+                }
+
                 // Prefix
                 if (UsePrefix && !string.IsNullOrEmpty(Prefix))
                 {
                     var prefixStyle = prefixFont.Bold ? SkiaSharp.SKFontStyleWeight.Bold : SkiaSharp.SKFontStyleWeight.Normal;
-                    // Prefix and suffix use their own bold weight but are always drawn upright.
-                    using (var pTypeface = SkiaSharp.SKTypeface.FromFamilyName(prefixFont.Name, prefixStyle, SkiaSharp.SKFontStyleWidth.Normal, SkiaSharp.SKFontStyleSlant.Upright))
+                    var prefixSlant = prefixFont.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
+                    // Prefix and suffix use their own bold weight and slant.
+                    using (var pTypeface = SkiaSharp.SKTypeface.FromFamilyName(prefixFont.Name, prefixStyle, SkiaSharp.SKFontStyleWidth.Normal, prefixSlant))
                     using (var pFont = new SkiaSharp.SKFont(pTypeface, adjustedPrefixSize))
                     using (var pPaint = new SkiaSharp.SKPaint { IsAntialias = true, Color = ElveZo.Libraries.SkiaRenderer.ToSKColor(PrefixSettings.FontColor?.Color ?? System.Drawing.Color.Black) })
                     {
                         pFont.MeasureText(Prefix, out var prefixBounds);
                         float px = xPos - prefixBounds.Width + PrefixSettings.OffsetX * factor;
-                        float py = centerY + prefixBounds.Height / 2f + PrefixSettings.OffsetY * factor;
+                        float py = RelativeBaseline(PrefixSettings.Orientation, prefixBounds.Height) + PrefixSettings.OffsetY * factor;
                         canvas.DrawText(Prefix, px, py, pFont, pPaint);
                     }
                 }
@@ -349,13 +364,14 @@ namespace ElveZo.Templates
                 if (UseSuffix && !string.IsNullOrEmpty(Suffix))
                 {
                     var suffixStyle = suffixFont.Bold ? SkiaSharp.SKFontStyleWeight.Bold : SkiaSharp.SKFontStyleWeight.Normal;
-                    using (var sTypeface = SkiaSharp.SKTypeface.FromFamilyName(suffixFont.Name, suffixStyle, SkiaSharp.SKFontStyleWidth.Normal, SkiaSharp.SKFontStyleSlant.Upright))
+                    var suffixSlant = suffixFont.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
+                    using (var sTypeface = SkiaSharp.SKTypeface.FromFamilyName(suffixFont.Name, suffixStyle, SkiaSharp.SKFontStyleWidth.Normal, suffixSlant))
                     using (var sFont = new SkiaSharp.SKFont(sTypeface, adjustedSuffixSize))
                     using (var sPaint = new SkiaSharp.SKPaint { IsAntialias = true, Color = ElveZo.Libraries.SkiaRenderer.ToSKColor(SuffixSettings.FontColor?.Color ?? System.Drawing.Color.Black) })
                     {
                         sFont.MeasureText(Suffix, out var suffixBounds);
                         float sx = xPos + textBounds.Width + SuffixSettings.OffsetX * factor;
-                        float sy = centerY + suffixBounds.Height / 2f + SuffixSettings.OffsetY * factor;
+                        float sy = RelativeBaseline(SuffixSettings.Orientation, suffixBounds.Height) + SuffixSettings.OffsetY * factor;
                         canvas.DrawText(Suffix, sx, sy, sFont, sPaint);
                     }
                 }
@@ -448,10 +464,9 @@ namespace ElveZo.Templates
                 {
                     var font = this.TextSettings.GetFont();
 
-                    // Only a pure Italic or pure Bold style maps across; Bold with Italic becomes
-                    // Normal in both.
-                    txt.FontStyle = font.Style == System.Drawing.FontStyle.Italic ? System.Windows.FontStyles.Italic : System.Windows.FontStyles.Normal;
-                    txt.FontWeight = font.Style == System.Drawing.FontStyle.Bold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
+                    // Each flag maps on its own, as in LabelTemplate, so Bold with Italic stays both.
+                    txt.FontStyle = font.Italic ? System.Windows.FontStyles.Italic : System.Windows.FontStyles.Normal;
+                    txt.FontWeight = font.Bold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
                     txt.FontFamily = new System.Windows.Media.FontFamily(font.Name);
                     txt.FontSize = font.Size * options.Scale;
                 }

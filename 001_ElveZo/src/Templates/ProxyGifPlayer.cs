@@ -101,7 +101,8 @@ namespace ElveZo.Templates
                      GifImage.Size.Height,
                      this.GifImage.DpiX,
                      this.GifImage.DpiY,
-                     FormsExtension.Convert(this.GifImage.PixelFormat),
+                     // Die Frames sind als 32-Bit-ARGB kopiert (Gif.Load)
+                     PixelFormats.Bgra32,
                      pal);
                 this.UpdateImage();
             }

@@ -29,8 +29,9 @@ namespace ElveZo.Templates
             if (!string.IsNullOrWhiteSpace(FontString))
             {
                 var validFamilyFont = false;
-                // The family name is the text before the first semicolon of the converter string.
-                var fontname = this.FontString.Split(';')[0];
+                // The family name is the text before the first list separator of the converter
+                // string, which the converter takes from the current culture (";" in German).
+                var fontname = this.FontString.Split(System.Globalization.CultureInfo.CurrentCulture.TextInfo.ListSeparator[0])[0];
 
                 using (InstalledFontCollection col = new InstalledFontCollection())
                 {
