@@ -1796,7 +1796,7 @@ namespace ElveZo
                         wd.Image.Source = wd.Bitmap;
 
                     // update WriteableBitmap
-                    if (bmp.Width != wd.Bitmap.Width || bmp.Height != wd.Bitmap.Height || bmp.PixelFormat.Convert() != wd.Bitmap.Format)
+                    if (bmp.Width != wd.Bitmap.PixelWidth || bmp.Height != wd.Bitmap.PixelHeight || bmp.PixelFormat.Convert() != wd.Bitmap.Format)
                     {
                         var palette = new List<System.Windows.Media.Color>();
                         foreach (var color in bmp.Palette.Entries)
