@@ -156,19 +156,13 @@ public class RenderTests : IDisposable
         Assert.Equal(Ink(gdi, Red, frame), Ink(skia, Red, frame), new RectangleTolerance(2));
         Assert.Equal(Rectangle.FromLTRB(Px(10), Px(45), Px(90), Px(55)), Ink(skia, Red, frame), new RectangleTolerance(2));
         Assert.Equal(Rectangle.Empty, Ink(design.RenderWithSkia(Data(), false, false, false), Blue, Everywhere));
-    }
 
-    [Fact]
-    public void Render_ScaledImageFrameHasTheSizeRenderSkDraws()
-    {
-        var design = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), Resolution = new PrinterResolution { X = 100, Y = 100 } };
-        // A transparent 100 x 50 px picture at 200 %: its pixels count as 96 dpi, as in RenderSK (53 x 26 mm)
-        design.PrintTemplates.Add(new ImageTemplate { Identifier = "kScaled", Show = true, Image = CreateImage("skaliert.png", Color.Transparent), Location = new PointF(10, 10), Scale = 200 });
-
-        // libgdiplus draws these thin frames light, so any bluish pixel counts
-        var frame = Ink(design.Render(null, false, true, false), c => c.B - c.R > 10 && c.B - c.G > 10, Everywhere);
-
-        Assert.Equal(Rectangle.FromLTRB(Px(10), Px(10), Px(10 + 200 * 25.4f / 96), Px(10 + 100 * 25.4f / 96)), frame, new RectangleTolerance(2));
+        // A transparent 100 x 50 px picture at 200 %: its pixels count as 96 dpi, as RenderSK draws it (53 x 26 mm).
+        // libgdiplus draws these thin frames light, so any bluish pixel counts.
+        var scaled = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), Resolution = new PrinterResolution { X = 100, Y = 100 } };
+        scaled.PrintTemplates.Add(new ImageTemplate { Identifier = "kScaled", Show = true, Image = CreateImage("skaliert.png", Color.Transparent), Location = new PointF(10, 10), Scale = 200 });
+        var scaledFrame = Ink(scaled.Render(null, false, true, false), c => c.B - c.R > 10 && c.B - c.G > 10, Everywhere);
+        Assert.Equal(Rectangle.FromLTRB(Px(10), Px(10), Px(10 + 200 * 25.4f / 96), Px(10 + 100 * 25.4f / 96)), scaledFrame, new RectangleTolerance(2));
     }
 
     [Fact]
@@ -197,51 +191,38 @@ public class RenderTests : IDisposable
     }
 
     [Fact]
-    public void RenderWithSkia_HalfTransparentPhotoBlendsWithTheBackdrop()
+    public void RenderWithSkia_PhotoEdgesAndInputStylesAsConfigured()
     {
+        // Font strings are written and read in the PC's culture, here one whose list separator is ","
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+        var bold = new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", 40, FontStyle.Bold)), FontColor = new XmlColor { Color = Color.Black } };
+        Assert.Equal("DejaVu Sans", bold.GetFont().Name);
+        Assert.True(bold.GetFont().Bold);
+
         var design = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), Resolution = new PrinterResolution { X = 100, Y = 100 } };
         design.PrintTemplates.Add(new ImageTemplate { Identifier = "kBlack", Show = true, ZIndex = 1, Image = CreateImage("schwarz.png", Color.Black), Location = new PointF(5, 5), SizingOptions = ImageSizingOptions.Absolute, Size = new SizeF(30, 20) });
-        design.PrintTemplates.Add(new WebcamTemplate { Identifier = "kPrintCam", BoundIdentifier = "kCam", Show = true, ZIndex = 2, Location = new PointF(10, 10), SizingOptions = ImageSizingOptions.Absolute, Size = new SizeF(16, 9) });
+        design.PrintTemplates.Add(new WebcamTemplate { Identifier = "kPrintCam", Show = true, ZIndex = 2, Location = new PointF(10, 10), SizingOptions = ImageSizingOptions.Absolute, Size = new SizeF(16, 9) });
+        design.PrintTemplates.Add(new InputTemplate
+        {
+            Identifier = "kPrintInput", Show = true, ZIndex = 3, Location = new PointF(50, 50), Width = 48, Height = 20, AutoDownscaling = true, TextSettings = bold,
+            UsePrefix = true, Prefix = "M",
+            PrefixSettings = new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", 20)), FontColor = new XmlColor { Color = Color.Red }, Orientation = RelativeTextOrientation.Top }
+        });
         // A background-removed photo: white at half opacity
         var photo = new Bitmap(160, 90);
         using (var g = Graphics.FromImage(photo))
             g.Clear(Color.FromArgb(128, 255, 255, 255));
 
-        var image = (Bitmap)design.RenderWithSkia(new Dictionary<string, object> { ["kCam"] = photo }, false, false, false);
+        var image = (Bitmap)design.RenderWithSkia(new Dictionary<string, object> { ["kPrintCam"] = photo, ["kPrintInput"] = "HALLO" }, false, false, true);
 
+        // The photo's half-transparent white over the black backdrop is grey
         Assert.InRange(image.GetPixel(Px(18), Px(14.5f)).G, 108, 148);
-    }
-
-    [Fact]
-    public void RenderWithSkia_InputShrinksInItsDrawnStyleAndAlignsThePrefix()
-    {
-        var design = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), Resolution = new PrinterResolution { X = 100, Y = 100 } };
-        var prefix = new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", 20)), FontColor = new XmlColor { Color = Color.Red }, Orientation = RelativeTextOrientation.Top };
-        design.PrintTemplates.Add(new InputTemplate
-        {
-            Identifier = "kPrintInput", Show = true, Location = new PointF(50, 40), Width = 48, Height = 20, AutoDownscaling = true,
-            TextSettings = new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", 40, FontStyle.Bold)), FontColor = new XmlColor { Color = Color.Black } },
-            UsePrefix = true, Prefix = "M", PrefixSettings = prefix
-        });
-
-        var image = design.RenderWithSkia(new Dictionary<string, object> { ["kPrintInput"] = "HALLO" }, false, false, true);
-
-        // Shrunk until the bold text fits its 48 mm
-        var text = Ink(image, Dark, Everywhere);
+        // The bold text shrinks until it fits its 48 mm
+        var text = Ink(image, Dark, new Rectangle(0, Px(35), 400, Px(30)));
         Assert.InRange(text.Width, Px(30), Px(48) + 2);
         // A prefix at the top shares the text's top edge (centred it would start 12 px lower; the glyph metrics are
         // hinted at sizes in millimetres, so some pixels off)
         Assert.InRange(Ink(image, Red, Everywhere).Top, text.Top - 5, text.Top + 5);
-    }
-
-    [Fact]
-    public void TextSettings_FontStringIsReadInTheCultureItIsWrittenIn()
-    {
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
-        var font = new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", 20, FontStyle.Bold)) }.GetFont();
-
-        Assert.Equal("DejaVu Sans", font.Name);
-        Assert.True(font.Bold);
     }
 
     [Fact]
