@@ -153,14 +153,16 @@ namespace ElveZo
         }
 
         /// <summary>
-        /// Resets the parent's preview state before removal, so a new preview can be opened, and
-        /// discards the parent's prepared high-resolution images, so no later print takes them.
+        /// Resets the parent's preview state before removal, so a new preview can be opened,
+        /// disarms a pending single-press print, and discards the parent's prepared
+        /// high-resolution images, so no later print takes them.
         /// </summary>
         public void CancelRender()
         {
             var parent = FindTemplateControlParent();
             if (parent != null)
             {
+                parent._waitingForDoublePress = false;
                 parent._previewOverlay = null;
                 parent.IsInPreview = false;
                 parent._preparedHighResImages?.Clear();

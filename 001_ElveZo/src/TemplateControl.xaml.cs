@@ -62,7 +62,8 @@ namespace ElveZo
         private const int DOUBLE_PRESS_THRESHOLD_MS = 500;
         private volatile bool _isPrinting = false;
         private System.Threading.Timer? _printDelayTimer;
-        private volatile bool _waitingForDoublePress = false;
+        internal volatile bool _waitingForDoublePress = false;
+        private bool _disposed = false;
 
         Thread? renderThread;
         CancellationTokenSource? cancellationTokenSource;
@@ -124,6 +125,9 @@ namespace ElveZo
 
                             Dispatcher.BeginInvoke(() =>
                             {
+                                // Eine inzwischen abgebrochene Vorschau druckt nicht
+                                if (_previewOverlay == null)
+                                    _isPrinting = false;
                                 _previewOverlay?.PrintRender();
                             });
                         }
@@ -256,6 +260,7 @@ namespace ElveZo
 
         public void Dispose()
         {
+            _disposed = true;
             foreach (var cam in Webcams.Select(x => x.Key).ToList())
             {
                 RemoveWebcam(cam);
@@ -273,23 +278,27 @@ namespace ElveZo
         /// <summary>
         /// Erstellt eine Zuordnung zwischen Display- und Print-Template-IDs über die Datenquelle der Print-Templates, sonst basierend auf der Reihenfolge gleicher Template-Typen
         /// </summary>
-        private Dictionary<string, string> CreateDisplayToPrintMapping()
+        private Dictionary<string, List<string>> CreateDisplayToPrintMapping()
         {
-            // A print template whose BoundIdentifier (its data source in Konfiguration) names a
-            // display template takes that template's data. The other display and print templates
+            // Every print template whose BoundIdentifier (its data source in Konfiguration) names a
+            // display template takes that template's data, so one display template can feed
+            // several print templates. The other display and print templates
             // are paired by type and by their position within that type. Example: display holds
             // [Input A, Webcam W, Input B] and print holds [Input P, Input Q] without sources.
             // Then A maps to P and B maps to Q. W is unmapped and keeps its own identifier.
             // Surplus entries on either side stay unmapped, and pairs with an empty identifier
             // are skipped.
-            var mapping = new Dictionary<string, string>();
+            var mapping = new Dictionary<string, List<string>>();
 
             // Druckelemente mit Datenquelle
             var displayIds = BaseTemplate.DisplayTemplates.Select(x => x.Identifier).ToList();
             var boundPrintTemplates = BaseTemplate.PrintTemplates.Where(x => x is IBoundTemplate bound && !string.IsNullOrEmpty(bound.BoundIdentifier) && displayIds.Contains(bound.BoundIdentifier)).ToList();
             foreach (var printTemplate in boundPrintTemplates)
             {
-                mapping[((IBoundTemplate)printTemplate).BoundIdentifier] = printTemplate.Identifier;
+                var boundIdentifier = ((IBoundTemplate)printTemplate).BoundIdentifier;
+                if (!mapping.ContainsKey(boundIdentifier))
+                    mapping[boundIdentifier] = new List<string>();
+                mapping[boundIdentifier].Add(printTemplate.Identifier);
             }
 
             // Group Display-Templates by type and track their index within each type
@@ -324,13 +333,21 @@ namespace ElveZo
                         {
                             // The indexer is used rather than Add, so a display identifier that
                             // occurs twice maps to the last print identifier seen.
-                            mapping[displayId] = printId;
+                            mapping[displayId] = new List<string> { printId };
                         }
                     }
                 }
             }
 
             return mapping;
+        }
+
+        /// <summary>
+        /// Die Druck-Identifier, die die Daten eines Anzeigeelements erhalten; ohne Zuordnung sein eigener.
+        /// </summary>
+        private static List<string> GetPrintIdentifiers(Dictionary<string, List<string>> idMapping, string displayIdentifier)
+        {
+            return idMapping.TryGetValue(displayIdentifier, out var printIds) ? printIds : new List<string> { displayIdentifier };
         }
 
         /// <summary>
@@ -383,11 +400,11 @@ namespace ElveZo
                         // wins.
                         foreach (var cachedFrame in WebcamCache)
                         {
-                            string? printId;
-                            var identifier = idMapping.TryGetValue(cachedFrame.Key, out printId) ? printId : cachedFrame.Key;
-
-                            if (!_preparedHighResImages.ContainsKey(identifier))
-                                this._preparedHighResImages[identifier] = (Bitmap)cachedFrame.Value.Clone();
+                            foreach (var identifier in GetPrintIdentifiers(idMapping, cachedFrame.Key))
+                            {
+                                if (!_preparedHighResImages.ContainsKey(identifier))
+                                    this._preparedHighResImages[identifier] = (Bitmap)cachedFrame.Value.Clone();
+                            }
                         }
                     });
 
@@ -783,24 +800,26 @@ namespace ElveZo
 
                     try
                     {
-                        // Template-Mapping finden
-                        var identifier = idMapping.TryGetValue(displayIdentifier, out var _printId) ? _printId : displayIdentifier;
-
                         // High-Res Aufnahme machen
                         using var fastHighRes = new Mat();
-                        // One read per prepared capture. The bitmap goes into data for the preview
-                        // render, and a separate clone is kept in _preparedHighResImages so the
-                        // print render can use it after this preview.
+                        // One read per prepared capture. Each print template bound to the camera
+                        // gets its own clone for the preview render, and a separate clone is kept
+                        // in _preparedHighResImages so the print render can use it after this
+                        // preview (RenderSK mirrors the picture in place).
                         if (capture.Read(fastHighRes) && !fastHighRes.Empty())
                         {
                             var highResBitmap = BitmapConverter.ToBitmap(fastHighRes);
 
-                            // Cache für DisplayTemplates Render-Interval
-                            _preparedHighResImages[identifier] = (Bitmap)highResBitmap.Clone();
+                            // Template-Mapping finden
+                            foreach (var identifier in GetPrintIdentifiers(idMapping, displayIdentifier))
+                            {
+                                // Cache für DisplayTemplates Render-Interval
+                                _preparedHighResImages[identifier] = (Bitmap)highResBitmap.Clone();
 
-                            // High-Res Bitmap zu Daten hinzufügen für Director-Rendering
-                            if (!data.ContainsKey(identifier))
-                                data.Add(identifier, highResBitmap);
+                                // High-Res Bitmap zu Daten hinzufügen für Director-Rendering
+                                if (!data.ContainsKey(identifier))
+                                    data.Add(identifier, highResBitmap.Clone());
+                            }
                         }
                         // else: Error reading high-res frame for camera
                         // Kamera schließen
@@ -819,13 +838,14 @@ namespace ElveZo
                 foreach (var cachedFrame in WebcamCache)
                 {
                     string displayIdentifier = cachedFrame.Key;
-                    var identifier = idMapping.TryGetValue(displayIdentifier, out var _printId) ? _printId : displayIdentifier;
+                    foreach (var identifier in GetPrintIdentifiers(idMapping, displayIdentifier))
+                    {
+                        if (!data.ContainsKey(identifier))
+                            data.Add(identifier, cachedFrame.Value.Clone());
 
-                    if (!data.ContainsKey(identifier))
-                        data.Add(identifier, cachedFrame.Value);
-
-                    if (!_preparedHighResImages.ContainsKey(identifier))
-                        _preparedHighResImages[identifier] = (Bitmap)cachedFrame.Value.Clone();
+                        if (!_preparedHighResImages.ContainsKey(identifier))
+                            _preparedHighResImages[identifier] = (Bitmap)cachedFrame.Value.Clone();
+                    }
                 }
             }
 
@@ -935,19 +955,19 @@ namespace ElveZo
             Loading(true);
             // Same data assembly as the prepared path, but webcam images come from the live
             // WebcamCache. The first value for each print identifier wins, and the print after
-            // this preview takes the same pictures.
+            // this preview takes the same pictures, each in its own copy (RenderSK mirrors in place).
             var idMapping = CreateDisplayToPrintMapping();
             var data = GetInputData();
             this._preparedHighResImages.Clear();
             foreach (var cachedFrame in WebcamCache)
             {
-                string? printId;
-                var identifier = idMapping.TryGetValue(cachedFrame.Key, out printId) ? printId : cachedFrame.Key;
-
-                if (!data.ContainsKey(identifier))
+                foreach (var identifier in GetPrintIdentifiers(idMapping, cachedFrame.Key))
                 {
-                    _preparedHighResImages[identifier] = (Bitmap)cachedFrame.Value.Clone();
-                    data.Add(identifier, _preparedHighResImages[identifier]);
+                    if (!data.ContainsKey(identifier))
+                    {
+                        _preparedHighResImages[identifier] = (Bitmap)cachedFrame.Value.Clone();
+                        data.Add(identifier, cachedFrame.Value.Clone());
+                    }
                 }
             }
             // As above, a render already in progress makes this call a no-op apart from the
@@ -1154,8 +1174,6 @@ namespace ElveZo
                 {
                     var id = webcamInfo.Key;
                     var (deviceIndex, template) = webcamInfo.Value;
-                    string? printId;
-                    var identifier = idMapping.TryGetValue(id, out printId) ? printId : id;
 
                     // Verwende die gleiche robuste Foto-Aufnahme wie die zeitgesteuerte Methode
                     Bitmap? snapshotBitmap;
@@ -1166,18 +1184,21 @@ namespace ElveZo
 
                     // If a snapshot fails, the last cached live frame for that camera is used, so
                     // the label still gets a picture when one exists.
-                    if (snapshotBitmap != null)
+                    foreach (var identifier in GetPrintIdentifiers(idMapping, id))
                     {
-                        // Füge Snapshot zu Daten hinzu (das wird gerendert)
-                        if (!data.ContainsKey(identifier))
-                            data.Add(identifier, snapshotBitmap);
-                    }
-                    else
-                    {
-                        // Fallback: nutze vorhandenes Cache-Bild falls Snapshot fehlschlägt
-                        if (WebcamCache.ContainsKey(id) && !data.ContainsKey(identifier))
+                        if (snapshotBitmap != null)
                         {
-                            data.Add(identifier, WebcamCache[id]);
+                            // Füge Snapshot zu Daten hinzu (das wird gerendert), je Druckelement eine Kopie
+                            if (!data.ContainsKey(identifier))
+                                data.Add(identifier, snapshotBitmap.Clone());
+                        }
+                        else
+                        {
+                            // Fallback: nutze vorhandenes Cache-Bild falls Snapshot fehlschlägt
+                            if (WebcamCache.ContainsKey(id) && !data.ContainsKey(identifier))
+                            {
+                                data.Add(identifier, WebcamCache[id].Clone());
+                            }
                         }
                     }
                 }
@@ -1303,11 +1324,12 @@ namespace ElveZo
             {
                 if (kvp.Key is InputTemplate inputTemplate && kvp.Value is System.Windows.Controls.TextBox textBox)
                 {
-                    var identifier = idMapping.TryGetValue(inputTemplate.Identifier, out string? printId) ? printId : inputTemplate.Identifier;
-
-                    // Ein Platzhalter ist kein eingegebener Text
-                    if (!data.ContainsKey(identifier))
-                        data.Add(identifier, (textBox.Tag as string) == "placeholder" ? string.Empty : textBox.Text);
+                    foreach (var identifier in GetPrintIdentifiers(idMapping, inputTemplate.Identifier))
+                    {
+                        // Ein Platzhalter ist kein eingegebener Text
+                        if (!data.ContainsKey(identifier))
+                            data.Add(identifier, (textBox.Tag as string) == "placeholder" ? string.Empty : textBox.Text);
+                    }
                 }
             }
             return data;
@@ -1585,6 +1607,9 @@ namespace ElveZo
                 // UI-Thread: WebcamCapture-Objekt erstellen und konfigurieren
                 await image.Dispatcher.InvokeAsync(() =>
                 {
+                    // Ein geschlossenes Design startet keine Kamera mehr
+                    if (_disposed)
+                        return;
                     try
                     {
                         var source = new WebcamCapture(deviceIndex);

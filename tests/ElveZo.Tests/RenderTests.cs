@@ -208,21 +208,31 @@ public class RenderTests : IDisposable
             UsePrefix = true, Prefix = "M",
             PrefixSettings = new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", 20)), FontColor = new XmlColor { Color = Color.Red }, Orientation = RelativeTextOrientation.Top }
         });
+        // A long name shrunk into a narrow field, and as labels at 6 and 12 pt
+        const string name = "Maximilian Mustermann-Schulze";
+        design.PrintTemplates.Add(new InputTemplate { Identifier = "kLongInput", Show = true, ZIndex = 4, Location = new PointF(50, 70), Width = 30, Height = 10, AutoDownscaling = true, TextSettings = bold });
+        foreach (var (size, y) in new[] { (6, 2.5f), (12, 30f) })
+            design.PrintTemplates.Add(new LabelTemplate { Identifier = "kLabel" + size, Show = true, Text = name, Location = new PointF(50, y), TextSettings = new TextSettings { FontString = TextSettings.FontToString(new Font("DejaVu Sans", size)), FontColor = new XmlColor { Color = Color.Black } } });
         // A background-removed photo: white at half opacity
         var photo = new Bitmap(160, 90);
         using (var g = Graphics.FromImage(photo))
             g.Clear(Color.FromArgb(128, 255, 255, 255));
 
-        var image = (Bitmap)design.RenderWithSkia(new Dictionary<string, object> { ["kPrintCam"] = photo, ["kPrintInput"] = "HALLO" }, false, false, true);
+        var image = (Bitmap)design.RenderWithSkia(new Dictionary<string, object> { ["kPrintCam"] = photo, ["kPrintInput"] = "HALLO", ["kLongInput"] = name }, false, false, true);
 
         // The photo's half-transparent white over the black backdrop is grey
         Assert.InRange(image.GetPixel(Px(18), Px(14.5f)).G, 108, 148);
         // The bold text shrinks until it fits its 48 mm
         var text = Ink(image, Dark, new Rectangle(0, Px(35), 400, Px(30)));
         Assert.InRange(text.Width, Px(30), Px(48) + 2);
-        // A prefix at the top shares the text's top edge (centred it would start 12 px lower; the glyph metrics are
-        // hinted at sizes in millimetres, so some pixels off)
+        // A prefix at the top shares the text's top edge (centred it would start 12 px lower; Skia's glyph bounds are
+        // whole units, here millimetres, so some pixels off)
         Assert.InRange(Ink(image, Red, Everywhere).Top, text.Top - 5, text.Top + 5);
+        // Letters advance by their unrounded widths: the long name fills its 30 mm field (with advances rounded to
+        // whole millimetres it took 20 mm), and at twice the size a label is twice as wide
+        Assert.InRange(Ink(image, Dark, new Rectangle(0, Px(66), 400, Px(10))).Width, Px(26), Px(30) + 2);
+        var small = Ink(image, Dark, new Rectangle(0, 0, 400, Px(4.5f)));
+        Assert.InRange(Ink(image, Dark, new Rectangle(0, Px(27), 400, Px(6))).Width, 2 * small.Width - 3, 2 * small.Width + 3);
     }
 
     [Fact]

@@ -25,8 +25,8 @@ namespace ElveZo.Libraries
         /// <returns>PrinterStatusData mit Druckerstatus</returns>
         public static PrinterStatusData GetPrinterStatus(string printerName)
         {
-            // IsOnline starts false and neither lookup shown here sets it true, so
-            // ShouldShowWarning then reports offline unless the WMI lookup sets it.
+            // IsOnline starts false; the WMI lookup or the print queue sets it, so a printer
+            // found by neither is reported offline.
             var status = new PrinterStatusData { PrinterName = printerName, IsOnline = false };
 
             if (string.IsNullOrWhiteSpace(printerName))
@@ -89,6 +89,7 @@ namespace ElveZo.Libraries
                     data.IsOutOfPaper = printQueue.IsOutOfPaper;
                     data.IsTonerLow = printQueue.IsTonerLow; // Bedeutet Tintenstand/Tonstand niedrig
                     data.IsPaperJammed = printQueue.IsPaperJammed;
+                    data.IsOnline = !printQueue.IsOffline;
                     
                     // An error already set earlier is kept rather than overwritten by the queue
                     // flags.

@@ -278,7 +278,7 @@ namespace ElveZo.Templates
             if (AutoDownscaling && Width > 0)
             {
                 using (var tf = SkiaSharp.SKTypeface.FromFamilyName(printFont.Name, fontStyle, SkiaSharp.SKFontStyleWidth.Normal, fontSlant))
-                using (var skFont = new SkiaSharp.SKFont(tf, printFontSize))
+                using (var skFont = new SkiaSharp.SKFont(tf, printFontSize) { LinearMetrics = true })
                 {
                     skFont.MeasureText(labelData, out var measured);
                     // Same 0.1 step and 0.1 floor as the GDI path, but measured with SkiaSharp, so
@@ -286,7 +286,7 @@ namespace ElveZo.Templates
                     while (measured.Width > Width && printFontSize - strokeReduction > 0.1f)
                     {
                         strokeReduction += 0.1f;
-                        using var testFont = new SkiaSharp.SKFont(tf, printFontSize - strokeReduction);
+                        using var testFont = new SkiaSharp.SKFont(tf, printFontSize - strokeReduction) { LinearMetrics = true };
                         testFont.MeasureText(labelData, out measured);
                     }
                 }
@@ -299,7 +299,7 @@ namespace ElveZo.Templates
             float adjustedSuffixSize = Math.Max(0.1f, suffixFontSize * factor);
 
             using (var typeface = SkiaSharp.SKTypeface.FromFamilyName(printFont.Name, fontStyle, SkiaSharp.SKFontStyleWidth.Normal, fontSlant))
-            using (var skFont = new SkiaSharp.SKFont(typeface, adjustedSize))
+            using (var skFont = new SkiaSharp.SKFont(typeface, adjustedSize) { LinearMetrics = true })
             using (var paint = new SkiaSharp.SKPaint { IsAntialias = true, Color = ElveZo.Libraries.SkiaRenderer.ToSKColor(printTextSettings.FontColor?.Color ?? System.Drawing.Color.Black) })
             {
                 // SKFont-basiertes MeasureText liefert konsistente Metriken
@@ -350,7 +350,7 @@ namespace ElveZo.Templates
                     var prefixSlant = prefixFont.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
                     // Prefix and suffix use their own bold weight and slant.
                     using (var pTypeface = SkiaSharp.SKTypeface.FromFamilyName(prefixFont.Name, prefixStyle, SkiaSharp.SKFontStyleWidth.Normal, prefixSlant))
-                    using (var pFont = new SkiaSharp.SKFont(pTypeface, adjustedPrefixSize))
+                    using (var pFont = new SkiaSharp.SKFont(pTypeface, adjustedPrefixSize) { LinearMetrics = true })
                     using (var pPaint = new SkiaSharp.SKPaint { IsAntialias = true, Color = ElveZo.Libraries.SkiaRenderer.ToSKColor(PrefixSettings.FontColor?.Color ?? System.Drawing.Color.Black) })
                     {
                         pFont.MeasureText(Prefix, out var prefixBounds);
@@ -366,7 +366,7 @@ namespace ElveZo.Templates
                     var suffixStyle = suffixFont.Bold ? SkiaSharp.SKFontStyleWeight.Bold : SkiaSharp.SKFontStyleWeight.Normal;
                     var suffixSlant = suffixFont.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
                     using (var sTypeface = SkiaSharp.SKTypeface.FromFamilyName(suffixFont.Name, suffixStyle, SkiaSharp.SKFontStyleWidth.Normal, suffixSlant))
-                    using (var sFont = new SkiaSharp.SKFont(sTypeface, adjustedSuffixSize))
+                    using (var sFont = new SkiaSharp.SKFont(sTypeface, adjustedSuffixSize) { LinearMetrics = true })
                     using (var sPaint = new SkiaSharp.SKPaint { IsAntialias = true, Color = ElveZo.Libraries.SkiaRenderer.ToSKColor(SuffixSettings.FontColor?.Color ?? System.Drawing.Color.Black) })
                     {
                         sFont.MeasureText(Suffix, out var suffixBounds);

@@ -85,7 +85,7 @@ namespace ElveZo.Templates
 			SkiaSharp.SKFontStyleSlant slant = font.Italic ? SkiaSharp.SKFontStyleSlant.Italic : SkiaSharp.SKFontStyleSlant.Upright;
 
 			using (var typeface = SkiaSharp.SKTypeface.FromFamilyName(font.Name, weight, SkiaSharp.SKFontStyleWidth.Normal, slant))
-			using (var skFont = new SkiaSharp.SKFont(typeface, size))
+			using (var skFont = new SkiaSharp.SKFont(typeface, size) { LinearMetrics = true })
 			using (var paint = new SkiaSharp.SKPaint())
 			{
 				// A null FontColor falls back to black here. The GDI+ and WPF paths use FontColor
