@@ -77,7 +77,7 @@ namespace ElveZo
         /// <summary>
         /// Prüft die Lizenz gegen den Server; ein Fehler wird gemeldet und die Lizenz bleibt, wie der Manager sie bewertet.
         /// </summary>
-        private static async System.Threading.Tasks.Task ValidateLicenseAsync()
+        internal static async System.Threading.Tasks.Task ValidateLicenseAsync()
         {
             try
             {

@@ -609,8 +609,8 @@ namespace ElveZo {
                         tslStatusText.Text = "Drucker wurden geladen, Vorschau wird generiert...";
                     }
 
-                    FormsExtension.InvokeIfRequired(this, makeTemplate);
                     try {
+                        FormsExtension.InvokeIfRequired(this, makeTemplate);
                         Dictionary<string, object> arbitraryText = new Dictionary<string, object>();
                         foreach (var inputTemplate in tpl.PrintTemplates.Where(x => x.GetType() == typeof(InputTemplate)).Cast<InputTemplate>()) {
                             string toUse = inputTemplate.BoundIdentifier;
@@ -667,7 +667,8 @@ namespace ElveZo {
                             try { token.ThrowIfCancellationRequested(); } catch (Exception) { return; }
                             if (preview == null) {
                                 preview = new PreviewForm(img, PreviewModes.Preview);
-                                preview.Show();
+                                // Als Besitzer bleibt der Editor hinter der Vorschau
+                                preview.Show(this);
                             }
                             else {
                                 preview.Image = img;
@@ -676,6 +677,8 @@ namespace ElveZo {
                         });
                     }
                     catch (Exception) {
+                        // Findet die Vorschau den Editor geschlossen, endet sie still
+                        if (IsDisposed || token.IsCancellationRequested) return;
                         throw;
                     }
                 });
@@ -734,6 +737,7 @@ namespace ElveZo {
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e) {
+            cancellationTokenSource?.Cancel();
             if (preview != null) {
                 preview.Close();
             }
@@ -1880,9 +1884,13 @@ namespace ElveZo {
         }
 
         #region MenuItems
-        private void lizenzAktivierenToolStripMenuItem_Click(object sender, EventArgs e) {
+        private async void lizenzAktivierenToolStripMenuItem_Click(object sender, EventArgs e) {
             Views.LicenseDialog aktivieren = new Views.LicenseDialog(App._manager);
             aktivieren.ShowDialog();
+            // Nach der Aktivierung gilt der Stand des Servers, wie beim Start
+            if (aktivieren.LicenseActivated) {
+                await App.ValidateLicenseAsync();
+            }
             PrüfeLizenzFeatures();
         }
 
@@ -1921,6 +1929,7 @@ namespace ElveZo {
                 saveDialog.FileName = "ElveZo-Backup.zip";
                 if (saveDialog.ShowDialog() == DialogResult.OK) {
                     var outfile = exporter.Export(saveDialog.FileName);
+                    selectedTemplate = -1;
                     InitializeView();
                     MessageBox.Show("Der Export wurde abgeschlossen.\r\nSie finden die Exportdatei unter " + outfile, "Exportieren", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 }

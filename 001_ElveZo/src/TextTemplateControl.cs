@@ -247,6 +247,8 @@ namespace ElveZo
 
             chkTextTransparentBackground.Checked = template.TransparentBackground;
             pnlBackgroundColor.BackColor = (Color)template.BackgroundColor;
+            // Die Datenquelle der Vorlage wählen, auch wenn die Liste schon gefüllt ist (z.B. beim Duplizieren)
+            BuildBindingSourceBox(template.BoundIdentifier);
             // Reporting is re-enabled only after every field is written; an exception part way
             // through leaves it disabled.
             _propagateUpdate = true;

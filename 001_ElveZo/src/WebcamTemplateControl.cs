@@ -254,6 +254,9 @@ namespace ElveZo
 
             #endregion
 
+            // Die Datenquelle der Vorlage wählen, auch wenn die Liste schon gefüllt ist (z.B. beim Duplizieren)
+            BuildBindingSourceBox(template.BoundIdentifier);
+
             _propagateUpdate = true;
         }
 

@@ -51,16 +51,20 @@ namespace ElveZo.Libraries
             };
         }
 
+        /// <summary>
+        /// Regeln, die bei der letzten Validierung verletzt waren und es noch sind: eine Regel, die inzwischen gilt
+        /// (etwa an einem deaktivierten Control, das nicht mehr validiert wird), zählt nicht mehr.
+        /// </summary>
         private static List<string> GetErrors(Func<ValidationRule, bool> filter)
         {
             lock (_rules)
             {
-                return _rules.Where(x => x.Failing && !x.Control.IsDisposed && filter(x)).Select(x => x.Message).ToList();
+                return _rules.Where(x => x.Failing && !x.Control.IsDisposed && filter(x) && !x.IsValid()).Select(x => x.Message).ToList();
             }
         }
 
         /// <summary>
-        /// Die Meldungen aller Regeln, die bei der letzten Validierung verletzt waren.
+        /// Die Meldungen aller Regeln, die bei der letzten Validierung verletzt waren und es noch sind.
         /// </summary>
         public static List<string> GetAllErrors()
         {

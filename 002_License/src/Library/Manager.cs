@@ -358,7 +358,7 @@ public class Manager
 					var key = rh.GetRegistryKey(RegistryPath);
 
 					if (key != null)
-						key.DeleteSubKeyTree(Name!);
+						key.DeleteSubKeyTree(Name!, false);
 
 					// Also delete file-based license
 					FileBasedLicenseManager.DeleteLicenseFiles();
@@ -437,7 +437,7 @@ public class Manager
 		var key = rh.GetRegistryKey(RegistryPath);
 
 		if (key != null)
-			key.DeleteSubKeyTree(Name!);
+			key.DeleteSubKeyTree(Name!, false);
 
 		// Also delete file-based license
 		FileBasedLicenseManager.DeleteLicenseFiles();
@@ -572,7 +572,7 @@ public class Manager
 		var key = rh.GetRegistryKey(RegistryPath);
 
 		if (key != null)
-			key.DeleteSubKeyTree(Name!);
+			key.DeleteSubKeyTree(Name!, false);
 
 		// Also delete file-based license
 		FileBasedLicenseManager.DeleteLicenseFiles();
