@@ -36,11 +36,10 @@ public class Exporter
 
         for (long i = 1; i < long.MaxValue; ++i)
         {
-            // Replace swaps every occurrence of the extension text, so for "a.png.png" it yields
-            // "a_1.png_1.png".
+            // Only the last extension gets the number, so "a.png.png" yields "a.png_1.png".
             var newFile = string.IsNullOrEmpty(extension)
                 ? $"{file}_{i}"
-                : file.Replace(extension, $"_{i}{extension}");
+                : Path.Combine(Path.GetDirectoryName(file), Path.GetFileNameWithoutExtension(file) + $"_{i}{extension}");
             if (!File.Exists(newFile))
                 return newFile;
         }
@@ -84,35 +83,42 @@ public class Exporter
         // Entpacken in temp
         var targetTempPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         ZipFile.ExtractToDirectory(zipFile, targetTempPath);
-
-        // Suche nach Messekonfiguration-Struktur (AllgemeineEinstellungen.xml/Templates)
-        var messekonfigurationRoot = FindMessekonfigurationRoot(targetTempPath);
-        if (messekonfigurationRoot != null)
+        try
         {
-            // The first format found returns here, so the "General" layout below is never read for
-            // such an archive.
-            return ImportMessekonfiguration(messekonfigurationRoot, directory);
+            // Suche nach Messekonfiguration-Struktur (AllgemeineEinstellungen.xml/Templates)
+            var messekonfigurationRoot = FindMessekonfigurationRoot(targetTempPath);
+            if (messekonfigurationRoot != null)
+            {
+                // The first format found returns here, so the "General" layout below is never read for
+                // such an archive.
+                return ImportMessekonfiguration(messekonfigurationRoot, directory);
+            }
+
+            // Standard-Import: "General" Verzeichnis aus Archiv-Root, Templates sind Unterordner
+            var generalDir = Path.Combine(targetTempPath, "General");
+            var targetGeneral = Path.Combine(directory, "General");
+            Directory.CreateDirectory(targetGeneral);
+
+            var generalOptions = GeneralOptions.ImportFromDirectory(generalDir, targetGeneral);
+
+            var templates = new List<DesignTemplate>();
+
+            // Alle anderen Verzeichnisse sind Designvorlagen
+            foreach (var designDir in Directory.GetDirectories(targetTempPath)
+                         .Where(x => Path.GetFileName(x) != "General"))
+            {
+                var targetDesign = Path.Combine(directory, Path.GetFileName(designDir));
+                Directory.CreateDirectory(targetDesign);
+                templates.Add(DesignTemplate.ImportFromDirectory(designDir, targetDesign));
+            }
+
+            return new Exporter(generalOptions, templates);
         }
-
-        // Standard-Import: "General" Verzeichnis aus Archiv-Root, Templates sind Unterordner
-        var generalDir = Path.Combine(targetTempPath, "General");
-        var targetGeneral = Path.Combine(directory, "General");
-        Directory.CreateDirectory(targetGeneral);
-
-        var generalOptions = GeneralOptions.ImportFromDirectory(generalDir, targetGeneral);
-
-        var templates = new List<DesignTemplate>();
-
-        // Alle anderen Verzeichnisse sind Designvorlagen
-        foreach (var designDir in Directory.GetDirectories(targetTempPath)
-                     .Where(x => Path.GetFileName(x) != "General"))
+        finally
         {
-            var targetDesign = Path.Combine(directory, Path.GetFileName(designDir));
-            Directory.CreateDirectory(targetDesign);
-            templates.Add(DesignTemplate.ImportFromDirectory(designDir, targetDesign));
+            // The extracted copy is no longer needed once its files are copied into directory.
+            Directory.Delete(targetTempPath, true);
         }
-
-        return new Exporter(generalOptions, templates);
     }
 
     /// <summary>

@@ -90,7 +90,8 @@ namespace ElveZo
             {
                 if (File.Exists(tbImagePath.Text))
                 {
-                    return Image.FromFile(tbImagePath.Text).Size;
+                    using var image = Image.FromFile(tbImagePath.Text);
+                    return image.Size;
                 }
             }
             // A size of (-1, -1) means there is no path or the file is missing. Every caller
@@ -157,6 +158,7 @@ namespace ElveZo
             nudImageY.Minimum = int.MinValue;
             nudAbsoluteHeight.Maximum = int.MaxValue;
             nudAbsoluteWidth.Maximum = int.MaxValue;
+            nudImageScale.Maximum = int.MaxValue;
             nudImageScale.Unit = "%";
 
             switch (Modus)
@@ -213,8 +215,7 @@ namespace ElveZo
             // This throws InvalidCastException for any template that is not an ImageTemplate.
             var imgtpl = (ImageTemplate)tpl;
             // Programmatic writes below still fire ValueChanged and CheckedChanged, but
-            // HandleDataChanged drops them while this is false. The radio button handlers call
-            // OnDataChanged directly, so they are not covered by this flag.
+            // HandleDataChanged drops them while this is false, the radio button handlers included.
             _propagateUpdate = false;
             tbImagePath.Text = imgtpl.Image;
             nudImageX.Value = (decimal)imgtpl.Location.X;
@@ -381,13 +382,13 @@ namespace ElveZo
         private void rbtnScale_CheckedChanged(object sender, EventArgs e)
         {
             UpdateRadioButtonOptions();
-            OnDataChanged(e);
+            if (rbtnScale.Checked) HandleDataChanged(sender, e);
         }
 
         private void rbtnAbsolute_CheckedChanged(object sender, EventArgs e)
         {
             UpdateRadioButtonOptions();
-            OnDataChanged(e);
+            if (rbtnAbsolute.Checked) HandleDataChanged(sender, e);
         }
 
         /// <summary>

@@ -597,6 +597,9 @@ namespace ElveZo {
 
             if (tpl != null) {
                 tslStatusText.Text = "Vorschau wird generiert...";
+                // A render still running for an earlier preview is cancelled, so it cannot
+                // overwrite this one
+                cancellationTokenSource?.Cancel();
                 cancellationTokenSource = new CancellationTokenSource();
                 CancellationToken token = cancellationTokenSource.Token;
                 // run preview on another thread to free UI
@@ -676,10 +679,13 @@ namespace ElveZo {
                             tslStatusText.Text = "Vorschau wurde generiert";
                         });
                     }
-                    catch (Exception) {
+                    catch (Exception ex) {
                         // Findet die Vorschau den Editor geschlossen, endet sie still
                         if (IsDisposed || token.IsCancellationRequested) return;
-                        throw;
+                        // Sonst steht der Fehler in der Statusleiste, statt das Programm zu beenden
+                        Invoke((MethodInvoker)delegate {
+                            tslStatusText.Text = "Vorschau fehlgeschlagen: " + ex.Message;
+                        });
                     }
                 });
                 thread.Name = "Konfiguration Preview Thread";

@@ -65,7 +65,7 @@ namespace ElveZo
                 hLine.AutoSize = false;
                 hLine.Height = 2;
                 hLine.Width = this.Width;
-                hLine.Location = new Point(0, (Image.Height + 1));
+                hLine.Location = new Point(0, ((Image?.Height ?? 0) + 1));
                 Controls.Add(hLine);
                 // For a 300 wide client the margin is 30, so Drucken sits at x=30 and Abbrechen at
                 // 300-(30+100)=170.
@@ -73,14 +73,14 @@ namespace ElveZo
                 Button approveBtn = new Button();
                 approveBtn.Width = 100;
                 approveBtn.Height = 20;
-                approveBtn.Location = new Point(buttonMargin, (Image.Height + 3 + 10));
+                approveBtn.Location = new Point(buttonMargin, ((Image?.Height ?? 0) + 3 + 10));
                 approveBtn.Text = "Drucken";
                 approveBtn.Click += new System.EventHandler(Approve_Click);
                 Controls.Add(approveBtn);
                 Button denyBtn = new Button();
                 denyBtn.Width = 100;
                 denyBtn.Height = 20;
-                denyBtn.Location = new Point((ClientSize.Width - (buttonMargin + denyBtn.Width)), (Image.Height + 3 + 10));
+                denyBtn.Location = new Point((ClientSize.Width - (buttonMargin + denyBtn.Width)), ((Image?.Height ?? 0) + 3 + 10));
                 denyBtn.Text = "Abbrechen";
                 denyBtn.Click += new System.EventHandler(Deny_Click);
                 Controls.Add(denyBtn);

@@ -93,6 +93,7 @@ namespace ElveZo
             tbSuffixText.Leave += HandleDataChanged;
             chkUsePrefix.CheckedChanged += HandleDataChanged;
             chkUseSuffix.CheckedChanged += HandleDataChanged;
+            chkAutoDownscaling.CheckedChanged += HandleDataChanged;
             UpdateModus();
             AddValidation();
         }

@@ -129,6 +129,13 @@ public class DesignTests : IDisposable
         Assert.Equal(Path.Combine(target, "General", "schoner.mp4"), importedOptions.ScreenSaver.Pfad);
         Assert.True(File.Exists(importedOptions.MainBackground));
         Assert.Equal(1280, imported._options.DisplayWidth);
+        // The archive's extracted copy is gone
+        Assert.DoesNotContain(Directory.GetDirectories(Path.GetTempPath()), x => Directory.Exists(Path.Combine(x, design.Identifier)));
+
+        // A second file of the same name gets its number before the last extension only
+        var twice = _folder.File("doppelt.png.png");
+        Exporter.Copy(twice, target);
+        Assert.Equal(Path.Combine(target, "doppelt.png_1.png"), Exporter.Copy(twice, target));
     }
 
     [Fact]

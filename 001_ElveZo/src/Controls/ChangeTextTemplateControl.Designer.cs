@@ -156,7 +156,7 @@ namespace ElveZo.Controls
         {
             System.ComponentModel.TypeConverter converter = System.ComponentModel.TypeDescriptor.GetConverter(typeof(Font));
 
-            FontDialog fontDialog = new FontDialog();
+            using FontDialog fontDialog = new FontDialog();
 
             fontDialog.FontMustExist = true;
             fontDialog.ShowColor = false;
@@ -184,7 +184,7 @@ namespace ElveZo.Controls
 
         private void pnlTextFontColor_Click(object sender, EventArgs e)
         {
-            ColorDialog colorDialog = new ColorDialog();
+            using ColorDialog colorDialog = new ColorDialog();
             colorDialog.Color = pnlTextFontColor.BackColor;
             colorDialog.FullOpen = true;
             colorDialog.AnyColor = true;

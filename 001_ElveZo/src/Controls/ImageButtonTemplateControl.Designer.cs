@@ -142,9 +142,9 @@ namespace ElveZo.Controls
 
         private void btnImageButtonSelect_Click(object sender, EventArgs e)
         {
-            OpenFileDialog openFileDialog = new OpenFileDialog();
+            using OpenFileDialog openFileDialog = new OpenFileDialog();
 
-            openFileDialog.Filter = "Bilder|*.png;*.gif;*.jpeg";
+            openFileDialog.Filter = "Bilder|*.png;*.gif;*.jpg;*.jpeg";
             openFileDialog.Title = "Bild auswählen...";
             openFileDialog.CheckFileExists = true;
             openFileDialog.CheckPathExists = true;

@@ -125,7 +125,7 @@ namespace ElveZo.Controls
         if (!item.Valid)
         {
           backBrush = Color.Red;
-          g.FillRectangle(new SolidBrush(Color.Red), e.Bounds);
+          using (var redBrush = new SolidBrush(Color.Red)) g.FillRectangle(redBrush, e.Bounds);
         }
         else
         if (selected)
@@ -139,8 +139,8 @@ namespace ElveZo.Controls
           textColor = Color.White;
         }
 
-        g.FillRectangle(new SolidBrush(backBrush), e.Bounds);
-        g.DrawString(lbLayers.Items[e.Index].ToString(), lbLayers.Font, new SolidBrush(textColor), new PointF(e.Bounds.X, e.Bounds.Y));
+        using (var fillBrush = new SolidBrush(backBrush)) g.FillRectangle(fillBrush, e.Bounds);
+        using (var textBrush = new SolidBrush(textColor)) g.DrawString(lbLayers.Items[e.Index].ToString(), lbLayers.Font, textBrush, new PointF(e.Bounds.X, e.Bounds.Y));
 
         e.DrawFocusRectangle();
       }
@@ -153,7 +153,7 @@ namespace ElveZo.Controls
 
     private void btnPlus_Click(object sender, EventArgs e)
     {
-      SelectElementForm selectElementForm = new SelectElementForm(Modus);
+      using SelectElementForm selectElementForm = new SelectElementForm(Modus);
       var dialogResult = selectElementForm.ShowDialog();
 
       if (dialogResult == DialogResult.OK)
@@ -282,7 +282,7 @@ namespace ElveZo.Controls
 
     private void btnDown_Click(object sender, EventArgs e)
     {
-      if (SelectedLayer >= Layers.Count - 1) return;
+      if (SelectedLayer < 0 || SelectedLayer >= Layers.Count - 1) return;
 
       MoveLayer(SelectedLayer, SelectedLayer + 1);
       SelectedLayer++;
@@ -367,6 +367,7 @@ namespace ElveZo.Controls
           layer.Name = editBox.Text;
           editBox.Hide();
           lbLayers.Controls.Remove(editBox);
+          editBox.Dispose();
           BuildListBox();
           HandleDataChanged(o, e);
         }
@@ -377,6 +378,7 @@ namespace ElveZo.Controls
           layer.Name = editBox.Text;
           editBox.Hide();
           lbLayers.Controls.Remove(editBox);
+          editBox.Dispose();
           BuildListBox();
           HandleDataChanged(o, e);
         };

@@ -54,6 +54,7 @@ namespace ElveZo.Controls
             chkShowText.CheckedChanged += HandleDataChanged;
             nudTextX.ValueChanged += HandleDataChanged;
             nudTextY.ValueChanged += HandleDataChanged;
+            rtbText.Leave += HandleDataChanged;
             UpdateModus();
             AddValidation();
         }
@@ -196,6 +197,7 @@ namespace ElveZo.Controls
             chkShowText.CheckedChanged -= HandleDataChanged;
             nudTextX.ValueChanged -= HandleDataChanged;
             nudTextY.ValueChanged -= HandleDataChanged;
+            rtbText.Leave -= HandleDataChanged;
 
             base.Dispose(disposing);
         }

@@ -1318,8 +1318,8 @@ namespace ElveZo.Libraries.Editor
                 if (clickedElement.Tag is string identifier && _templateMap.TryGetValue(identifier, out var template))
                 {
                     SelectTemplate(template);
-                    // These values are the fixed reference for OnMouseMove. ChangeTextTemplate is
-                    // not listed, so for it _originalLocation keeps whatever value it last had.
+                    // These values are the fixed reference for OnMouseMove. ChangeTextTemplate and
+                    // InputTemplate are LabelTemplates too.
                     _dragStartPoint = pos;
 
                     // Store original location
@@ -1758,10 +1758,11 @@ namespace ElveZo.Libraries.Editor
             if (SelectedTemplate is WebcamTemplate)
             {
                 float maxPosX = (EditMode == KonfigurationsModus.Drucken) ? Definitions.pxToMm((float)Width) : (float)DisplayWidth;
+                float maxPosY = (EditMode == KonfigurationsModus.Drucken) ? Definitions.pxToMm((float)Height) : (float)DisplayHeight;
                 float minPosX = -maxPosX;
                 // Allow starting off-screen
                 newX = Math.Clamp(newX, minPosX, maxPosX);
-                newY = Math.Clamp(newY, minPosX, maxPosX);
+                newY = Math.Clamp(newY, -maxPosY, maxPosY);
             }
             else
             {
@@ -1784,12 +1785,12 @@ namespace ElveZo.Libraries.Editor
                 imgTemplate.SizingOptions = ImageSizingOptions.Absolute;
 
                 // Location is written back only for handles that move the top or left edge. For
-                // right and bottom handles only the size changes. TopRight changes newY in the
-                // non-ratio branch, but that value is not stored.
+                // right and bottom handles only the size changes.
                 if (_activeHandle == ResizeHandle.TopLeft ||
                     _activeHandle == ResizeHandle.Left ||
                     _activeHandle == ResizeHandle.BottomLeft ||
-                    _activeHandle == ResizeHandle.Top)
+                    _activeHandle == ResizeHandle.Top ||
+                    _activeHandle == ResizeHandle.TopRight)
                 {
                     imgTemplate.Location = new System.Drawing.PointF(newX, newY);
                 }
@@ -1803,7 +1804,8 @@ namespace ElveZo.Libraries.Editor
                 if (_activeHandle == ResizeHandle.TopLeft ||
                     _activeHandle == ResizeHandle.Left ||
                     _activeHandle == ResizeHandle.BottomLeft ||
-                    _activeHandle == ResizeHandle.Top)
+                    _activeHandle == ResizeHandle.Top ||
+                    _activeHandle == ResizeHandle.TopRight)
                 {
                     changeTextTemplate.Location = new System.Drawing.PointF(newX, newY);
                 }
@@ -1814,13 +1816,15 @@ namespace ElveZo.Libraries.Editor
                 inputTemplate.Width = newWidth;
                 inputTemplate.Height = newHeight;
 
-                if (_activeHandle == ResizeHandle.TopLeft ||
-                    _activeHandle == ResizeHandle.Left ||
-                    _activeHandle == ResizeHandle.BottomLeft ||
-                    _activeHandle == ResizeHandle.Top)
-                {
-                    inputTemplate.Location = new System.Drawing.PointF(newX, newY);
-                }
+                // Its Location is the centre: it moves by half the change in size, towards the
+                // dragged edge, so the opposite edge stays where it was.
+                int directionX = _activeHandle is ResizeHandle.TopLeft or ResizeHandle.Left or ResizeHandle.BottomLeft ? -1
+                    : _activeHandle is ResizeHandle.TopRight or ResizeHandle.Right or ResizeHandle.BottomRight ? 1 : 0;
+                int directionY = _activeHandle is ResizeHandle.TopLeft or ResizeHandle.Top or ResizeHandle.TopRight ? -1
+                    : _activeHandle is ResizeHandle.BottomLeft or ResizeHandle.Bottom or ResizeHandle.BottomRight ? 1 : 0;
+                newX = (float)_originalLocation.X + directionX * (newWidth - _originalSize.Width) / 2;
+                newY = (float)_originalLocation.Y + directionY * (newHeight - _originalSize.Height) / 2;
+                inputTemplate.Location = new System.Drawing.PointF(newX, newY);
             }
             else if (SelectedTemplate is CutlineTemplate cutlineTemplate)
             {
