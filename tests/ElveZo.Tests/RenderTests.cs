@@ -163,6 +163,75 @@ public class RenderTests : IDisposable
         scaled.PrintTemplates.Add(new ImageTemplate { Identifier = "kScaled", Show = true, Image = CreateImage("skaliert.png", Color.Transparent), Location = new PointF(10, 10), Scale = 200 });
         var scaledFrame = Ink(scaled.Render(null, false, true, false), c => c.B - c.R > 10 && c.B - c.G > 10, Everywhere);
         Assert.Equal(Rectangle.FromLTRB(Px(10), Px(10), Px(10 + 200 * 25.4f / 96), Px(10 + 100 * 25.4f / 96)), scaledFrame, new RectangleTolerance(2));
+
+        // A photo turned a quarter is framed 9 mm wide and 16 mm high; one at 50 % (160 x 90 px at 96 dpi) 21 x 12 mm.
+        // At 300 dpi the thin frames are a pixel wide.
+        var cams = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), Resolution = new PrinterResolution { X = 300, Y = 300 } };
+        cams.PrintTemplates.Add(new WebcamTemplate { Identifier = "kTurned", Show = true, Location = new PointF(10, 10), SizingOptions = ImageSizingOptions.Absolute, Size = new SizeF(16, 9), Rotation = 90 });
+        cams.PrintTemplates.Add(new WebcamTemplate { Identifier = "kHalf", Show = true, Location = new PointF(50, 10), SizingOptions = ImageSizingOptions.Scale, Scale = 50 });
+        var photos = new Dictionary<string, object> { ["kTurned"] = new Bitmap(160, 90), ["kHalf"] = new Bitmap(160, 90) };
+        foreach (var framed in new[] { cams.Render(photos, false, true, true), cams.RenderWithSkia(photos, false, true, true) })
+        {
+            Assert.Equal(Rectangle.FromLTRB(3 * Px(10), 3 * Px(10), 3 * Px(19), 3 * Px(26)), Ink(framed, c => c.B - c.R > 10 && c.B - c.G > 10, new Rectangle(0, 0, 3 * Px(40), 400)), new RectangleTolerance(4));
+            Assert.Equal(Rectangle.FromLTRB(3 * Px(50), 3 * Px(10), 3 * Px(50 + 80 * 25.4f / 96), 3 * Px(10 + 45 * 25.4f / 96)), Ink(framed, c => c.B - c.R > 10 && c.B - c.G > 10, new Rectangle(3 * Px(40), 0, 400, 400)), new RectangleTolerance(4));
+        }
+    }
+
+    [Fact]
+    public void Webcam_MirroredOnceForEachRender()
+    {
+        var previous = GeneralOptions.Current;
+        new GeneralOptions { CameraSettings = new CameraSettings { MirrorPreview = true } }.RefreshCache();
+        try
+        {
+            var design = new DesignTemplate { PaperSize = new PaperSize("Etikett", 400, 300), Resolution = new PrinterResolution { X = 100, Y = 100 } };
+            design.PrintTemplates.Add(new WebcamTemplate { Identifier = "kPrintCam", Show = true, Location = new PointF(10, 10), SizingOptions = ImageSizingOptions.Absolute, Size = new SizeF(32, 18) });
+            // Red on the left, yellow on the right
+            var photo = new Bitmap(160, 90);
+            using (var g = Graphics.FromImage(photo))
+            {
+                g.Clear(Color.Yellow);
+                g.FillRectangle(Brushes.Red, 0, 0, 80, 90);
+            }
+            var data = new Dictionary<string, object> { ["kPrintCam"] = photo };
+
+            // The preview and then its print: each shows the photo mirrored, and the photo itself stays as it is
+            for (int i = 0; i < 2; i++)
+            {
+                design.Render(data, false, false, true);
+                var image = (Bitmap)design.RenderWithSkia(data, false, false, true);
+                Assert.True(Yellow(image.GetPixel(Px(12), Px(15))));
+                Assert.True(Red(image.GetPixel(Px(40), Px(15))));
+            }
+            Assert.True(Red(photo.GetPixel(0, 0)));
+        }
+        finally
+        {
+            previous.RefreshCache();
+        }
+    }
+
+    [Fact]
+    public void RemBg_ChildFillingItsErrorPipeEndsAndKeepsThePhoto()
+    {
+        // A python that fails after a long traceback, more than a pipe holds
+        var bin = Directory.CreateDirectory(Path.Combine(_folder.Root, "bin")).FullName;
+        var python = Path.Combine(bin, "python");
+        File.WriteAllText(python, "#!/bin/sh\nhead -c 300000 /dev/zero >&2\nexit 1\n");
+        File.SetUnixFileMode(python, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+        var path = Environment.GetEnvironmentVariable("PATH");
+        Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+        try
+        {
+            using var photo = new Bitmap(16, 9);
+            var removal = Task.Run(() => new ElveZo.Libraries.Background.RemBgBackgroundRemover().RemoveBackground(photo));
+            Assert.True(removal.Wait(TimeSpan.FromSeconds(30)));
+            Assert.Same(photo, removal.Result);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("PATH", path);
+        }
     }
 
     [Fact]
@@ -185,6 +254,12 @@ public class RenderTests : IDisposable
         Assert.Equal("IN;PU0,0;PD984,0;PD984,492;PU0,0;EX;", Encoding.ASCII.GetString(jobs[0][16..]));
         Assert.Equal(header, jobs[1][..16]);
         Assert.Equal("IN;PU394,197;PD1378,197;PD1378,689;PU0,0;EX;", Encoding.ASCII.GetString(jobs[1][16..]));
+
+        // A new cut file replaces the size read from the old one: 2000 units are scaled to the same 25 mm
+        var wide = Path.Combine(_folder.Root, "breit.plt");
+        File.WriteAllText(wide, "IN;PU0,0;PD2000,0;PD2000,1000;");
+        ((CutlineTemplate)design.PrintTemplates[0]).HPGLPath = wide;
+        Assert.Equal("IN;PU394,197;PD1378,197;PD1378,689;PU0,0;EX;", Encoding.ASCII.GetString(design.GetCutJobs()[1][16..]));
 
         design.UseHpgl = false;
         Assert.Single(design.GetCutJobs());
@@ -233,6 +308,14 @@ public class RenderTests : IDisposable
         Assert.InRange(Ink(image, Dark, new Rectangle(0, Px(66), 400, Px(10))).Width, Px(26), Px(30) + 2);
         var small = Ink(image, Dark, new Rectangle(0, 0, 400, Px(4.5f)));
         Assert.InRange(Ink(image, Dark, new Rectangle(0, Px(27), 400, Px(6))).Width, 2 * small.Width - 3, 2 * small.Width + 3);
+
+        // A half-transparent white Skia pixel is white to GDI+, and a saved picture replaces a larger file whole
+        using var translucent = new SkiaSharp.SKBitmap(new SkiaSharp.SKImageInfo(1, 1, SkiaSharp.SKColorType.Bgra8888, SkiaSharp.SKAlphaType.Premul));
+        translucent.SetPixel(0, 0, new SkiaSharp.SKColor(255, 255, 255, 128));
+        Assert.InRange(ElveZo.Libraries.SkiaRenderer.ToBitmap(translucent).GetPixel(0, 0).R, 250, 255);
+        var saved = _folder.File("gross.png", new string('x', 100000));
+        ElveZo.Libraries.SkiaRenderer.SaveToFile(translucent, saved);
+        Assert.True(new FileInfo(saved).Length < 1000);
     }
 
     [Fact]

@@ -62,7 +62,7 @@ namespace ElveZo.Libraries
                         // Bitmap(img) copies only the current frame.
                         img.SelectActiveFrame(dimension, i);
 
-                        var frame = new Bitmap(img);
+                        using var frame = new Bitmap(img);
                         var data = frame.LockBits(new Rectangle(0, 0, frame.Width, frame.Height),
                             ImageLockMode.ReadOnly, frame.PixelFormat);
                         var length = data.Stride * data.Height;

@@ -98,17 +98,11 @@ namespace ElveZo.Libraries
 
             try
             {
-                // Copy pixel data
-                IntPtr source = skBitmap.GetPixels();
-                IntPtr dest = bitmapData.Scan0;
-                // The byte count comes from the destination stride, so the Skia source must hold
-                // at least that many bytes; a source that is not 4 bytes per pixel would be read
-                // past its end.
-                int numBytes = Math.Abs(bitmapData.Stride) * bitmap.Height;
-                unsafe
-                {
-                    Buffer.MemoryCopy(source.ToPointer(), dest.ToPointer(), numBytes, numBytes);
-                }
+                // Copy pixel data; Skia converts premultiplied pixels to the straight alpha of
+                // Format32bppArgb as it copies each row into the destination stride.
+                var info = new SKImageInfo(bitmap.Width, bitmap.Height, SKColorType.Bgra8888, SKAlphaType.Unpremul);
+                using var pixmap = skBitmap.PeekPixels();
+                pixmap.ReadPixels(info, bitmapData.Scan0, bitmapData.Stride);
             }
             finally
             {
@@ -159,7 +153,8 @@ namespace ElveZo.Libraries
                 skBitmap.Height,
                 dpiX,
                 dpiY,
-                System.Windows.Media.PixelFormats.Bgra32,
+                // Premultiplied pixels keep their meaning in WPF's premultiplied format.
+                skBitmap.AlphaType == SKAlphaType.Premul ? System.Windows.Media.PixelFormats.Pbgra32 : System.Windows.Media.PixelFormats.Bgra32,
                 null);
 
             // The back buffer can only be written between Lock and Unlock; the dirty rect makes
@@ -235,9 +230,8 @@ namespace ElveZo.Libraries
 
             using var image = SKImage.FromBitmap(bitmap);
             using var data = image.Encode(format, quality);
-            // OpenWrite does not truncate, so writing over a larger existing file leaves its old
-            // trailing bytes in place.
-            using var stream = File.OpenWrite(filePath);
+            // Create truncates an existing file, so no old trailing bytes stay behind the new data.
+            using var stream = File.Create(filePath);
             data.SaveTo(stream);
         }
 
@@ -258,11 +252,10 @@ namespace ElveZo.Libraries
             var info = new SKImageInfo(width, height, SKColorType.Bgra8888, SKAlphaType.Premul);
             var bitmap = new SKBitmap(info);
 
-            // Without a colour, the pixels are left as SKBitmap allocates them.
-            if (backgroundColor.HasValue)
+            // Without a colour, the pixels are cleared to transparent.
+            using (var canvas = new SKCanvas(bitmap))
             {
-                using var canvas = new SKCanvas(bitmap);
-                canvas.Clear(backgroundColor.Value);
+                canvas.Clear(backgroundColor ?? SKColors.Transparent);
             }
 
             return bitmap;

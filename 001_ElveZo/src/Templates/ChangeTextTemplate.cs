@@ -265,6 +265,12 @@ namespace ElveZo.Templates
                 container.Margin = new Thickness(x, y, 0, 0);
                 container.Width = w;
                 container.Height = h;
+                // The canvas that clips the text takes the same size.
+                if (container.Child is Canvas canvas)
+                {
+                    canvas.Width = w;
+                    canvas.Height = h;
+                }
             }
         }
 

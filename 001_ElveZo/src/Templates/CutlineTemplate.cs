@@ -19,13 +19,17 @@ namespace ElveZo.Templates
         /// checked again on the next call.
         /// </summary>
         private SizeF? _originalSize;
+        /// <summary>
+        /// The HPGLPath the cached size was read from.
+        /// </summary>
+        private string _originalSizePath;
 
         /// <summary>
         /// Gets the original size from the HPGL file bounding box.
         /// </summary>
         private SizeF GetOriginalSize()
         {
-            if (_originalSize.HasValue)
+            if (_originalSize.HasValue && _originalSizePath == HPGLPath)
                 return _originalSize.Value;
                 
             if (string.IsNullOrEmpty(HPGLPath) || !System.IO.File.Exists(HPGLPath))
@@ -35,8 +39,9 @@ namespace ElveZo.Templates
             if (boundingBox.IsEmpty)
                 return SizeF.Empty;
                 
-            // Cached for the template's lifetime; changing HPGLPath afterwards keeps the old size.
+            // Cached until HPGLPath changes.
             _originalSize = boundingBox.Size;
+            _originalSizePath = HPGLPath;
             return _originalSize.Value;
         }
 

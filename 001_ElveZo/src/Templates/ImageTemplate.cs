@@ -69,7 +69,7 @@ namespace ElveZo.Templates
                     // the image at its file size.
                     if (scale != 100 && Scale > 0)
                     {
-                        gif = (Bitmap)ImageExtensions.Scale(gif, scale);
+                        using (var original = gif) gif = (Bitmap)ImageExtensions.Scale(original, scale);
                     }
 
                     // Wie RenderSK: die Pixel der Datei gelten als 96 dpi
@@ -85,7 +85,7 @@ namespace ElveZo.Templates
                         // / 25.4 ≈ 590 px, truncated.
                         int pixelWidth = (int)(Size.Width * printDpi / 25.4f);
                         int pixelHeight = (int)(Size.Height * printDpi / 25.4f);
-                        gif = (Bitmap)ImageExtensions.Resize(gif, pixelWidth, pixelHeight);
+                        using (var original = gif) gif = (Bitmap)ImageExtensions.Resize(original, pixelWidth, pixelHeight);
                         gif.SetResolution(printDpi, printDpi);
                     }
                 }
@@ -263,10 +263,10 @@ namespace ElveZo.Templates
                     {
                         if (Size.Width > 0 && Size.Height > 0)
                         {
-                            // The Size values are multiplied by options.Scale as they stand, with
-                            // no mm to pixel conversion in this branch.
-                            img.Width = Size.Width * options.Scale;
-                            img.Height = Size.Height * options.Scale;
+                            // Millimetres are converted to pixels, as for the other images below.
+                            System.Drawing.SizeF size = options.ConvertMMToPX ? ElveZo.Libraries.Definitions.mmToPx(Size) : Size;
+                            img.Width = size.Width * options.Scale;
+                            img.Height = size.Height * options.Scale;
                             img.Stretch = System.Windows.Media.Stretch.Fill;
                         }
                     }

@@ -104,7 +104,7 @@ namespace ElveZo.Templates
                 if (AutoDownscaling)
                 {
                     // Shrinks the main font by 0.1 per pass until the text fits Width or the size
-                    // reaches 0.1; each pass creates new Font objects.
+                    // reaches 0.1; each pass replaces the Font objects and disposes the old ones.
                     do
                     {
                         quadStroke += quadStrokeStep;
@@ -113,15 +113,15 @@ namespace ElveZo.Templates
                         float tmpSuffixSize;
 
                         // PrintFont = Ausgabemaße
-                        printFont = new Font(printFont.Name, tmpSize <= 0 ? 0.1f : tmpSize, printFont.Style, printFont.Unit, printFont.GdiCharSet, printFont.GdiVerticalFont);
+                        using (var previous = printFont) printFont = new Font(printFont.Name, tmpSize <= 0 ? 0.1f : tmpSize, printFont.Style, printFont.Unit, printFont.GdiCharSet, printFont.GdiVerticalFont);
 
                         // Prefix and suffix shrink by the same ratio as the main font: 12 pt
                         // reduced by 3 gives factor 0.75, so an 8 pt prefix becomes 6 pt.
                         tmpPrefixSize = printPrefixFontSize * (1 - (quadStroke / printFontSize));
                         tmpSuffixSize = printSuffixFontSize * (1 - (quadStroke / printFontSize));
 
-                        printPrefixFont = new Font(printPrefixFont.Name, tmpPrefixSize <= 0 ? 0.1f : tmpPrefixSize, printPrefixFont.Style, printPrefixFont.Unit, printPrefixFont.GdiCharSet, printPrefixFont.GdiVerticalFont);
-                        printSuffixFont = new Font(printSuffixFont.Name, tmpSuffixSize <= 0 ? 0.1f : tmpSuffixSize, printSuffixFont.Style, printSuffixFont.Unit, printSuffixFont.GdiCharSet, printSuffixFont.GdiVerticalFont);
+                        using (var previous = printPrefixFont) printPrefixFont = new Font(printPrefixFont.Name, tmpPrefixSize <= 0 ? 0.1f : tmpPrefixSize, printPrefixFont.Style, printPrefixFont.Unit, printPrefixFont.GdiCharSet, printPrefixFont.GdiVerticalFont);
+                        using (var previous = printSuffixFont) printSuffixFont = new Font(printSuffixFont.Name, tmpSuffixSize <= 0 ? 0.1f : tmpSuffixSize, printSuffixFont.Style, printSuffixFont.Unit, printSuffixFont.GdiCharSet, printSuffixFont.GdiVerticalFont);
 
                         printTextSize = g.MeasureDisplayString(Text, printFont);
                         printSuffixSize = g.MeasureDisplayString(Suffix, printSuffixFont);
@@ -453,8 +453,11 @@ namespace ElveZo.Templates
                 txt.TextAlignment = TextAlignment.Center;
                 txt.BorderThickness = new System.Windows.Thickness(0);
 
-                // Handlers are added on every Update call, so an element updated repeatedly runs
-                // the handler once per subscription.
+                // Removed before they are added, so an element updated repeatedly runs each handler
+                // once.
+                txt.GotKeyboardFocus -= TextBox_UpdateFocus;
+                txt.LostKeyboardFocus -= TextBox_UpdateFocus;
+                txt.TextChanged -= TextBox_UpdateFocus;
                 txt.GotKeyboardFocus += TextBox_UpdateFocus;
                 txt.LostKeyboardFocus += TextBox_UpdateFocus;
                 txt.TextChanged += TextBox_UpdateFocus;

@@ -179,8 +179,8 @@ namespace ElveZo.Templates
                     label.Background = Brushes.Transparent;
 
                     label.Content = Text;
-                    // Without a FontString the label keeps its current font size, and that size is
-                    // still multiplied by the scale below.
+                    // Without a FontString the label takes its default font size again, and that size
+                    // is multiplied by the scale below.
                     if (!string.IsNullOrWhiteSpace(TextSettings.FontString))
                     {
                         var font = TextSettings.GetFont();
@@ -190,10 +190,10 @@ namespace ElveZo.Templates
                         label.FontFamily = new System.Windows.Media.FontFamily(font.Name);
                         label.FontSize = font.Size;
                     }
+                    else
+                        label.ClearValue(System.Windows.Controls.Control.FontSizeProperty);
 
-                    // This multiplies the label's current FontSize in place. When no FontString is
-                    // set, calling Update again on the same label multiplies the scale in a second
-                    // time.
+                    // The size set above is multiplied by the scale once per Update.
                     label.FontSize *= options.Scale; 
                 }
             }

@@ -110,14 +110,15 @@ namespace ElveZo.Templates
 
         /// <summary>
         /// Creates a fresh token and thread on each call; calling Start twice without Stop leaves
-        /// two threads playing the same bitmap.
+        /// two threads playing the same bitmap. Without a loaded GIF nothing is played.
         /// </summary>
         public void Start()
         {
+            if (GifImage == null) return;
             _index = 0;
             _cancellationTokenSource = new CancellationTokenSource();
             CancellationToken token = _cancellationTokenSource.Token;
-            _playerThread = new Thread(() => Work(token));
+            _playerThread = new Thread(() => Work(token)) { IsBackground = true };
             _playerThread.Start();
         }
 
@@ -176,6 +177,9 @@ namespace ElveZo.Templates
                     {
                         _image.InvokeIfRequired(() =>
                         {
+                            // Stop runs on the UI thread too: a stopped worker writes no frame
+                            // into the bitmap of a GIF loaded since.
+                            if (token.IsCancellationRequested) return;
                             var frame = GifImage.Frames[_index];
                             // Assumes 4 bytes per pixel; a frame of 100 pixels wide gives a stride
                             // of 400 bytes.
@@ -195,6 +199,7 @@ namespace ElveZo.Templates
                         return false;
                     }
 
+                    if (token.IsCancellationRequested) return false;
                     _index += 1;
                     if (_index >= GifImage.Frames.Count)
                     {

@@ -79,18 +79,19 @@ namespace ElveZo.Templates
                         var camSettings = GeneralOptions.Current?.CameraSettings;
                         if (camSettings != null && camSettings.MirrorPreview)
                         {
-                            // RotateFlip changes the caller's image in place, so the mirroring
-                            // also shows in data after this call.
+                            // A copy is flipped, so the caller's image stays as it is for the
+                            // next render.
+                            webcam = (System.Drawing.Image)webcam.Clone();
                             webcam.RotateFlip(RotateFlipType.RotateNoneFlipX);
                         }
 
                         // Software-Bildverbesserung anwenden (falls aktiv)
                         if (camSettings != null && camSettings.SoftwareEnhancementEnabled)
                         {
-                            webcam = Libraries.SkiaRenderer.AdjustImage(webcam,
+                            webcam = Replace(webcam, Libraries.SkiaRenderer.AdjustImage(webcam,
                                 camSettings.SoftwareBrightness,
                                 camSettings.SoftwareContrast,
-                                camSettings.SoftwareSaturation);
+                                camSettings.SoftwareSaturation), data);
                         }
 
                         if (RemoveBackground)
@@ -98,7 +99,7 @@ namespace ElveZo.Templates
                             using (var t2 = new PerformanceTimer("Hintergrundentfernung (ONNX/RemBg)", 800))
                             {
                                 var bgRemover = Libraries.Background.BackgroundRemoverFactory.CreateFromSettings();
-                                webcam = bgRemover.RemoveBackground(webcam);
+                                webcam = Replace(webcam, bgRemover.RemoveBackground(webcam), data);
                             }
                         }
 
@@ -108,7 +109,7 @@ namespace ElveZo.Templates
                             // 100 means original size, so the scale step is skipped at that value.
                             if (s != 100f && Scale > 0)
                             {
-                                webcam = (Bitmap)webcam.Scale(s);
+                                webcam = Replace(webcam, webcam.Scale(s), data);
                             }
                         }
                         else if (SizingOptions == ImageSizingOptions.Absolute)
@@ -120,12 +121,26 @@ namespace ElveZo.Templates
                                 // 56.25 mm gives 664 px.
                                 int pxWidth = (int)(Size.Width * dpi / 25.4f);
                                 int pxHeight = (int)(exportHeight * dpi / 25.4f);
-                                webcam = (Bitmap)webcam.Resize(pxWidth, pxHeight);
+                                webcam = Replace(webcam, webcam.Resize(pxWidth, pxHeight), data);
                             }
                         }
 
-                        // Rotation anwenden
-                        webcam = (System.Drawing.Image)webcam.Rotate(this.Rotation).Clone();
+                        // Size on paper: as configured in Absolute mode, else the (scaled) picture
+                        // at 96 DPI, as RenderSK draws it.
+                        float widthMm = this.Size.Width, heightMm = exportHeight;
+                        if (SizingOptions != ImageSizingOptions.Absolute || this.Size.Width <= 0)
+                        {
+                            widthMm = webcam.Width * 25.4f / 96f;
+                            heightMm = webcam.Height * 25.4f / 96f;
+                        }
+
+                        // Rotation anwenden; Rotate always gives a new bitmap
+                        webcam = Replace(webcam, webcam.Rotate(this.Rotation), data);
+                        // A quarter turn swaps width and height
+                        if (this.Rotation == 90 || this.Rotation == 270 || this.Rotation == -90 || this.Rotation == -270)
+                        {
+                            (widthMm, heightMm) = (heightMm, widthMm);
+                        }
 
                         // Bild-Auflösung auf Zieldruck-DPI setzen, damit die GDI+-Skalierung
                         // für den Druck davon ausgehen kann, dass die Pixel BEREITS in der korrekten
@@ -135,17 +150,17 @@ namespace ElveZo.Templates
 
                         if (options.ShowBorders)
                         {
-                            g.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(Color.Blue), 0.1f), this.Location.X, this.Location.Y, this.Size.Width, exportHeight);
+                            g.DrawRectangle(new System.Drawing.Pen(new System.Drawing.SolidBrush(Color.Blue), 0.1f), this.Location.X, this.Location.Y, widthMm, heightMm);
                         }
 
                         // DestRect in mm: 1 Bildpixel = 1 Druckpixel (mm-Raster).
-                        var destRect = new RectangleF(this.Location.X, this.Location.Y, this.Size.Width, exportHeight);
+                        var destRect = new RectangleF(this.Location.X, this.Location.Y, widthMm, heightMm);
                         // Every source pixel is mapped onto the destination rectangle in mm, so
                         // the size on paper is set by destRect alone. The SetResolution call only
                         // avoids a second scaling by GDI+.
                         g.DrawImage(webcam, destRect, new RectangleF(0, 0, (float)webcam.Width, (float)webcam.Height), GraphicsUnit.Pixel);
-                        // Only the final clone is disposed here. The intermediate images from the
-                        // steps above are not disposed.
+                        // The final image is disposed here; each step above disposed the one it
+                        // replaced.
                         webcam.Dispose();
                     }
                 }
@@ -171,15 +186,19 @@ namespace ElveZo.Templates
             // --- Spiegelung ---
             var camSettings = GeneralOptions.Current?.CameraSettings;
             if (camSettings != null && camSettings.MirrorPreview)
+            {
+                // A copy is flipped, so the caller's image stays as it is for the next render.
+                webcam = (System.Drawing.Image)webcam.Clone();
                 webcam.RotateFlip(RotateFlipType.RotateNoneFlipX);
+            }
 
             // --- Software-Bildverbesserung ---
             if (camSettings != null && camSettings.SoftwareEnhancementEnabled)
             {
-                webcam = Libraries.SkiaRenderer.AdjustImage(webcam,
+                webcam = Replace(webcam, Libraries.SkiaRenderer.AdjustImage(webcam,
                     camSettings.SoftwareBrightness,
                     camSettings.SoftwareContrast,
-                    camSettings.SoftwareSaturation);
+                    camSettings.SoftwareSaturation), data);
                 // If a step returns null, the template draws nothing instead of throwing.
                 if (webcam == null) return;
             }
@@ -190,7 +209,7 @@ namespace ElveZo.Templates
                 using (var t2 = new PerformanceTimer("Hintergrundentfernung SkiaSharp (ONNX/RemBg)", 800))
                 {
                     var bgRemover = Libraries.Background.BackgroundRemoverFactory.CreateFromSettings();
-                    webcam = bgRemover.RemoveBackground(webcam);
+                    webcam = Replace(webcam, bgRemover.RemoveBackground(webcam), data);
                 }
                 if (webcam == null) return;
             }
@@ -203,6 +222,8 @@ namespace ElveZo.Templates
             {
                 skBmp = Libraries.SkiaRenderer.ToSKBitmap(gdiBmp);
             }
+            if (webcam != data)
+                webcam.Dispose();
             if (skBmp == null) return;
 
             try
@@ -287,6 +308,16 @@ namespace ElveZo.Templates
                 // previous one first.
                 skBmp.Dispose();
             }
+        }
+
+        /// <summary>
+        /// Disposes the image a render step replaced, unless it is the caller's.
+        /// </summary>
+        private static System.Drawing.Image Replace(System.Drawing.Image current, System.Drawing.Image next, object data)
+        {
+            if (next != current && current != data)
+                current.Dispose();
+            return next;
         }
 
         public override void Update(UIElement element, DisplayOptions options)

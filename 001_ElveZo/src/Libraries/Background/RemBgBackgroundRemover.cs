@@ -48,6 +48,11 @@ namespace ElveZo.Libraries.Background
 			{
 				return bmp;
 			}
+			finally
+			{
+				// The copy is only needed for the input file.
+				if (imageToProcess != bmp) imageToProcess.Dispose();
+			}
 
 			// Python-Skript; Model-Name und Pfade werden als Argumente übergeben
 			var pythonCode = $@"
@@ -96,20 +101,25 @@ except Exception as e:
 				WorkingDirectory = tempDir
 			};
 
-			var process = new Process { StartInfo = startInfo };
+			using var process = new Process { StartInfo = startInfo };
 			string error = "";
 
 			try
 			{
 				var sw = Stopwatch.StartNew();
 				process.Start();
-				// Stdout is read to its end so a full pipe cannot block the child; stderr is read
-				// afterwards.
+				// Stderr is read in the background while stdout is read to its end, so neither full
+				// pipe can block the child.
+				var errorTask = process.StandardError.ReadToEndAsync();
 				process.StandardOutput.ReadToEnd();
-				error = process.StandardError.ReadToEnd();
+				error = errorTask.Result;
 				// Reached only after both streams close, so the 120-second limit rarely applies.
-				// ExitCode then requires that the process has exited.
-				process.WaitForExit(120000);
+				// A child still running then is killed, as ExitCode requires that it has exited.
+				if (!process.WaitForExit(120000))
+				{
+					process.Kill(true);
+					process.WaitForExit();
+				}
 				sw.Stop();
 
 				if (process.ExitCode != 0)
@@ -147,9 +157,8 @@ except Exception as e:
 			}
 			else
 			{
-				// If no output file appears, the copy (or the original) is returned with its
-				// background intact.
-				return imageToProcess;
+				// If no output file appears, the original is returned with its background intact.
+				return bmp;
 			}
 		}
 
