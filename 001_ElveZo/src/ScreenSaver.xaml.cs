@@ -45,13 +45,13 @@ namespace ElveZo
             this.BaseGrid.Height = this.Height;
             this.BaseGrid.Background = new SolidColorBrush(System.Windows.Media.Color.FromArgb(Options.BackgroundColor.A, Options.BackgroundColor.R, Options.BackgroundColor.G, Options.BackgroundColor.B));
             FrameworkElement? content = null;
-            if (Options.Modus == BackgroundModus.Film)
+            // As in the picture mode, a film is only shown when its file exists; new Uri requires
+            // an absolute path.
+            if (Options.Modus == BackgroundModus.Film && File.Exists(Options.Pfad))
             {
                 MediaElement element = new MediaElement();
 
-                // new Uri requires an absolute path; a relative or empty Pfad throws here, since
-                // only the picture mode checks the path.
-                element.Source = new Uri(Options.Pfad);
+                element.Source = new Uri(Path.GetFullPath(Options.Pfad));
                 element.Width = ParentWidth;
                 element.Height = ParentHeight;
                 element.Stretch = Stretch.UniformToFill;

@@ -55,7 +55,7 @@ namespace ElveZo
             public System.Windows.Controls.Image Image { get; set; }
             public WebcamTemplate Template { get; set; }
         }
-        public Dictionary<string, WebcamData> Webcams { get; set; } = new();
+        public ConcurrentDictionary<string, WebcamData> Webcams { get; set; } = new();
         private const int CAMERA_RELEASE_DELAY_MS = 200;
         private const int CAMERA_WARMUP_FRAME_DELAY_MS = 100;
         private volatile bool _ignoreNewFrame = false;
@@ -196,6 +196,7 @@ namespace ElveZo
             {
                 BaseGrid.Children.Remove(el.Value);
             }
+            Elements.Clear();
         }
 
         public void CreateElements()
@@ -805,7 +806,7 @@ namespace ElveZo
                         // One read per prepared capture. Each print template bound to the camera
                         // gets its own clone for the preview render, and a separate clone is kept
                         // in _preparedHighResImages so the print render can use it after this
-                        // preview (RenderSK mirrors the picture in place).
+                        // preview.
                         if (capture.Read(fastHighRes) && !fastHighRes.Empty())
                         {
                             var highResBitmap = BitmapConverter.ToBitmap(fastHighRes);
@@ -955,7 +956,7 @@ namespace ElveZo
             Loading(true);
             // Same data assembly as the prepared path, but webcam images come from the live
             // WebcamCache. The first value for each print identifier wins, and the print after
-            // this preview takes the same pictures, each in its own copy (RenderSK mirrors in place).
+            // this preview takes the same pictures, each in its own copy.
             var idMapping = CreateDisplayToPrintMapping();
             var data = GetInputData();
             this._preparedHighResImages.Clear();
@@ -1459,7 +1460,7 @@ namespace ElveZo
             }
 
             // Falls existent: Entferne vorhandenes Background-Element (Image oder MediaElement)...
-            var existing = BaseGrid.FindName("Background");
+            var existing = LogicalTreeHelper.FindLogicalNode(BaseGrid, "Background");
             if (existing != null)
             {
                 // Hier wird nur das UI-Element entfernt
@@ -1541,7 +1542,7 @@ namespace ElveZo
                 // entry in Source_NewFrame and are ignored.
                 wd.Image.Source = null;
                 wd.Source.SignalToStop();
-                Webcams.Remove(identifier);
+                Webcams.TryRemove(identifier, out _);
                 Task.Run(() => wd.Source.Stop());
             }
         }
@@ -1641,7 +1642,7 @@ namespace ElveZo
 
                         // Add throws if the identifier is already present, and the catch then
                         // shows the error placeholder.
-                        Webcams.Add(ident, new WebcamData()
+                        ((IDictionary<string, WebcamData>)Webcams).Add(ident, new WebcamData()
                         {
                             Image = image,
                             Source = source,
@@ -1806,12 +1807,12 @@ namespace ElveZo
 
             if (Webcams.TryGetValue(identifier, out var wd))
             {
-                // Three copies: the event frame is cloned once and a further clone goes into
-                // WebcamCache unrotated, so capture and print code see the raw orientation. Rotate
-                // works on yet another clone for the on-screen preview.
+                // The event frame is cloned once and a further clone goes into WebcamCache
+                // unrotated, so capture and print code see the raw orientation. Rotate copies the
+                // first clone for the on-screen preview, and that clone is then disposed.
                 var bmp = (Bitmap)eventArgs.Frame.Clone();
                 WebcamCache[identifier] = (Bitmap)bmp.Clone();
-                bmp = ((Bitmap)bmp.Clone()).Rotate(rotation);
+                using (var frame = bmp) bmp = frame.Rotate(rotation);
 
                 // Live Preview aktualisieren
                 WPFExtension.InvokeIfRequired(wd.Image, () =>

@@ -306,7 +306,7 @@ namespace ElveZo.Libraries
                     strBuilder.AppendLine("Möchten Sie jetzt den Ixnotor Onlineshop öffnen um Verbrauchsmaterialien nachzubestellen?");
                 }
 
-                if (removeOptions)
+                if (removeOptions && !string.IsNullOrWhiteSpace(strBuilder.ToString()))
                 {
                     strBuilder.AppendLine();
                     strBuilder.AppendLine("Über die Konfiguration können Sie die Bestelllinks für Verbrauchsmaterialien aufrufen.");

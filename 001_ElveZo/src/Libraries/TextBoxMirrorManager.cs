@@ -106,9 +106,9 @@ namespace ElveZo.Libraries
             Mirror.Visibility = String.IsNullOrWhiteSpace(Source.Text) ? Visibility.Hidden : Visibility.Visible;
 
             Mirror.Content = Source.Text;
-            // Centring uses ActualWidth from the earlier layout pass, which ran before the new
-            // content was set, so the width can lag by one update.
-            Mirror.Margin = new Thickness((Width - Mirror.ActualWidth) / 2, 0, 0, 0);
+            // Centring measures the label with its new content, so the width follows each change.
+            Mirror.Measure(new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity));
+            Mirror.Margin = new Thickness((Width - Mirror.DesiredSize.Width) / 2, 0, 0, 0);
         }
 
         /// <summary>

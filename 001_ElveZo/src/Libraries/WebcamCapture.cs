@@ -307,9 +307,9 @@ namespace ElveZo.Libraries
                 {
                     _frameWidth = savedWidth;
                     _frameHeight = savedHeight;
-                    // Start can throw if the device cannot be reopened. That exception leaves this
-                    // method even after a bitmap has already been produced.
-                    Start(cameraSettings);
+                    // Start can throw if the device cannot be reopened. The bitmap already produced
+                    // is still returned, and the live stream then stays stopped.
+                    try { Start(cameraSettings); } catch (Exception) { }
                 }
             }
         }
@@ -477,6 +477,7 @@ namespace ElveZo.Libraries
             if (!_capture.IsOpened())
             {
                 _capture.Dispose();
+                _capture = null;
                 throw new InvalidOperationException($"Kamera mit Index {_deviceIndex} konnte nicht geoeffnet werden.");
             }
             

@@ -95,8 +95,9 @@ namespace ElveZo.Views
                     cmbCameraDevice.Items.Add($"Kamera {camera.Index}");
                 }
 
-                // Restore previously saved camera selection
-                int savedIndex = _generalOptions?.CameraSettings?.CameraIndex ?? 0;
+                // Restore previously saved camera selection; the saved device number is looked up
+                // for its position in the list
+                int savedIndex = _cameraDevices.FindIndex(x => x.Index == (_generalOptions?.CameraSettings?.CameraIndex ?? 0));
                 if (savedIndex >= 0 && savedIndex < _cameraDevices.Count)
                 {
                     cmbCameraDevice.SelectedIndex = savedIndex;
@@ -308,6 +309,8 @@ namespace ElveZo.Views
             }
             catch (Exception ex)
             {
+                // The capture already created is released, so a new start opens the camera again.
+                StopPreview();
                 txtPreviewStatus.Text = "Fehler: " + ex.Message;
                 txtPreviewStatus.Visibility = Visibility.Visible;
             }
@@ -555,9 +558,9 @@ namespace ElveZo.Views
                 if (chkMirrorPreview != null)
                     chkMirrorPreview.IsChecked = settings.MirrorPreview;
 
-                // Set camera device index only if already loaded
-                if (settings.CameraIndex >= 0 && settings.CameraIndex < _cameraDevices.Count)
-                    cmbCameraDevice.SelectedIndex = settings.CameraIndex;
+                // Set camera device only if already loaded, at the position of its device number
+                if (_cameraDevices.Any(x => x.Index == settings.CameraIndex))
+                    cmbCameraDevice.SelectedIndex = _cameraDevices.FindIndex(x => x.Index == settings.CameraIndex);
 
                 UpdateCameraValueLabels();
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -327,9 +328,8 @@ namespace ElveZo.Views
             // Attaches the settings object, which matters when it was newly created in the
             // constructor.
             _options.HomepageScrollText = _scrollSettings;
-            // Advancing the sequence a single step runs Save only up to its first yield, unlike
-            // the full ToList in the password dialog.
-            _options.Save().GetEnumerator().MoveNext();
+            // The whole sequence is enumerated, as in the password dialog.
+            _options.Save().ToList();
 
             // Runs after saving so cached values reflect the new settings.
             _options.RefreshCache();

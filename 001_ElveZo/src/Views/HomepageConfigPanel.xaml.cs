@@ -465,9 +465,8 @@ namespace ElveZo.Views
                 _options.ScreenSaver.IdleTime = 60; // Default 1 Minute
             }
 
-            // Only the first element of the sequence returned by Save is requested. Whatever Save
-            // does beyond that first step is never enumerated here.
-            _options.Save().GetEnumerator().MoveNext();
+            // The whole sequence returned by Save is enumerated, so all of its save work runs.
+            _options.Save().ToList();
             // The cache is refreshed after writing so that readers see the new values.
             _options.RefreshCache();
 

@@ -74,7 +74,7 @@ namespace ElveZo.Libraries.Background
 				using var results = _session.Run(inputs);
 				var output = results.First();
 				// The first output is used as the mask; it is read as a 1x320x320 float tensor.
-				var mask = TensorToMask(output.AsTensor<float>(), ModelInputSize, ModelInputSize);
+				using var mask = TensorToMask(output.AsTensor<float>(), ModelInputSize, ModelInputSize);
 
 				// 4. Maske auf Originalbildgröße skalieren
 				using var maskFull = ResizeBitmap(mask, width, height);
