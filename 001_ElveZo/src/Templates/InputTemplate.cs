@@ -154,16 +154,16 @@ namespace ElveZo.Templates
                 {
                     float elementsXW2 = x - (Width / 2);
                     float elementsYW2 = y - (Height / 2);
-                    g.DrawRectangle(new System.Drawing.Pen(new SolidBrush(System.Drawing.Color.Red), 0.1f), elementsXW2, elementsYW2, Width, Height);
+                    using (var pen = new System.Drawing.Pen(System.Drawing.Color.Red, 0.1f)) g.DrawRectangle(pen, elementsXW2, elementsYW2, Width, Height);
                 }
 
                 if (options.ShowBorders)
                 {
-                    g.DrawRectangle(new System.Drawing.Pen(new SolidBrush(System.Drawing.Color.Blue), 0.1f), elementsXW, elementsYW, printTextSize.Width, printTextSize.Height);
+                    using (var pen = new System.Drawing.Pen(System.Drawing.Color.Blue, 0.1f)) g.DrawRectangle(pen, elementsXW, elementsYW, printTextSize.Width, printTextSize.Height);
                 }
 
                 // Text rendern
-                g.DrawString(Text, printFont, new SolidBrush(printTextSettings.FontColor), new PointF(elementsXW, elementsYW), StringFormat.GenericTypographic);
+                using (var brush = new SolidBrush(printTextSettings.FontColor)) g.DrawString(Text, printFont, brush, new PointF(elementsXW, elementsYW), StringFormat.GenericTypographic);
 
 
                 #region Prefix
@@ -199,10 +199,10 @@ namespace ElveZo.Templates
 
                     if (options.ShowBorders)
                     {
-                        g.DrawRectangle(new System.Drawing.Pen(new SolidBrush(System.Drawing.Color.Blue), 0.1f), elementsXP, elementsYP, printPrefixSize.Width, printPrefixSize.Height);
+                        using (var pen = new System.Drawing.Pen(System.Drawing.Color.Blue, 0.1f)) g.DrawRectangle(pen, elementsXP, elementsYP, printPrefixSize.Width, printPrefixSize.Height);
                     }
 
-                    g.DrawString(Prefix, printPrefixFont, new SolidBrush(PrefixSettings.FontColor), new PointF(elementsXP, elementsYP), StringFormat.GenericTypographic);
+                    using (var brush = new SolidBrush(PrefixSettings.FontColor)) g.DrawString(Prefix, printPrefixFont, brush, new PointF(elementsXP, elementsYP), StringFormat.GenericTypographic);
                 }
                 #endregion Prefix
 
@@ -236,10 +236,10 @@ namespace ElveZo.Templates
 
                     if (options.ShowBorders)
                     {
-                        g.DrawRectangle(new System.Drawing.Pen(new SolidBrush(System.Drawing.Color.Blue), 0.1f), elementsXS, elementsYS, printSuffixSize.Width, printSuffixSize.Height);
+                        using (var pen = new System.Drawing.Pen(System.Drawing.Color.Blue, 0.1f)) g.DrawRectangle(pen, elementsXS, elementsYS, printSuffixSize.Width, printSuffixSize.Height);
                     }
 
-                    g.DrawString(Suffix, printSuffixFont, new SolidBrush(SuffixSettings.FontColor), new PointF(elementsXS, elementsYS), StringFormat.GenericTypographic);
+                    using (var brush = new SolidBrush(SuffixSettings.FontColor)) g.DrawString(Suffix, printSuffixFont, brush, new PointF(elementsXS, elementsYS), StringFormat.GenericTypographic);
 
                 }
                 #endregion Suffix
