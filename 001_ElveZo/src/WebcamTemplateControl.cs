@@ -367,11 +367,11 @@ namespace ElveZo
 
             // Only layers whose data type is exactly WebcamTemplate are offered; subclasses are
             // excluded. Two layers with the same identifier would make Add throw.
-            foreach (var nt in layers.Where(x => x.Data.GetType() == typeof(WebcamTemplate)))
+            foreach (var layer in layers.Where(x => x.Data.GetType() == typeof(WebcamTemplate)))
             {
                 // The shown position is one-based, e.g. Index 0 with name "Cam" appears as "[1]:
                 // Cam".
-                webcamBindingSources.Add(nt.Identifier, string.Format("[{0}]: {1}", nt.Index + 1, nt.Name));
+                webcamBindingSources.Add(layer.Identifier, string.Format("[{0}]: {1}", layer.Index + 1, layer.Name));
             }
 
             BuildBindingSourceBox(selected);

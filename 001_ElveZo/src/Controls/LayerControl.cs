@@ -79,11 +79,11 @@ namespace ElveZo.Controls
       {
 
         // Erstellen des selben Template
-        var currenLayer = Layers[lbLayers.SelectedIndex];
+        var currentLayer = Layers[lbLayers.SelectedIndex];
         // The copy is created without data, so it gets a fresh unique identifier; only the data is
         // copied from the source.
-        var newLayer = AddLayer(currenLayer.Control.GetType());
-        newLayer.SetData(currenLayer.Data);
+        var newLayer = AddLayer(currentLayer.Control.GetType());
+        newLayer.SetData(currentLayer.Data);
 
         listBoxContextMenu.Close();
       };

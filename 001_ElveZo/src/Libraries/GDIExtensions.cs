@@ -20,9 +20,9 @@ namespace ElveZo.Libraries
                 // changes the format for other users as well.
                 var format = StringFormat.GenericTypographic;
                 format.SetMeasurableCharacterRanges(ranges);
-                var numArray = graphics.MeasureCharacterRanges(text, font, region, format);
-                var displayString = numArray[0].GetBounds(graphics);
-                return new SizeF(displayString.Width, displayString.Height);
+                var regions = graphics.MeasureCharacterRanges(text, font, region, format);
+                var bounds = regions[0].GetBounds(graphics);
+                return new SizeF(bounds.Width, bounds.Height);
             } else
 			{
                 return new SizeF(0, 0);

@@ -77,19 +77,19 @@ namespace ElveZo.Templates
 
             if (this.GifImage != null)
             {
-                var pctags = new List<System.Windows.Media.Color>();
+                var colors = new List<System.Windows.Media.Color>();
                 foreach (var c in this.GifImage.Palette.Entries)
                 {
-                    pctags.Add(System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B));
+                    colors.Add(System.Windows.Media.Color.FromArgb(c.A, c.R, c.G, c.B));
                 }
 
                 BitmapPalette pal;
 
                 // An image with no palette entries falls back to a built-in 256-color palette,
                 // since the bitmap constructor takes a palette.
-                if (pctags.Count > 0)
+                if (colors.Count > 0)
                 {
-                    pal = new BitmapPalette(pctags);
+                    pal = new BitmapPalette(colors);
                 }
                 else
                 {

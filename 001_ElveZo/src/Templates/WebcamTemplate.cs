@@ -96,7 +96,7 @@ namespace ElveZo.Templates
 
                         if (RemoveBackground)
                         {
-                            using (var t2 = new PerformanceTimer("Hintergrundentfernung (ONNX/RemBg)", 800))
+                            using (var timer = new PerformanceTimer("Hintergrundentfernung (ONNX/RemBg)", 800))
                             {
                                 var bgRemover = Libraries.Background.BackgroundRemoverFactory.CreateFromSettings();
                                 webcam = Replace(webcam, bgRemover.RemoveBackground(webcam), data);
@@ -158,7 +158,7 @@ namespace ElveZo.Templates
                         // Every source pixel is mapped onto the destination rectangle in mm, so
                         // the size on paper is set by destRect alone. The SetResolution call only
                         // avoids a second scaling by GDI+.
-                        g.DrawImage(webcam, destRect, new RectangleF(0, 0, (float)webcam.Width, (float)webcam.Height), GraphicsUnit.Pixel);
+                        g.DrawImage(webcam, destRect, new RectangleF(0, 0, webcam.Width, webcam.Height), GraphicsUnit.Pixel);
                         // The final image is disposed here; each step above disposed the one it
                         // replaced.
                         webcam.Dispose();
@@ -206,7 +206,7 @@ namespace ElveZo.Templates
             // --- Hintergrundentfernung ---
             if (RemoveBackground)
             {
-                using (var t2 = new PerformanceTimer("Hintergrundentfernung SkiaSharp (ONNX/RemBg)", 800))
+                using (var timer = new PerformanceTimer("Hintergrundentfernung SkiaSharp (ONNX/RemBg)", 800))
                 {
                     var bgRemover = Libraries.Background.BackgroundRemoverFactory.CreateFromSettings();
                     webcam = Replace(webcam, bgRemover.RemoveBackground(webcam), data);

@@ -79,10 +79,10 @@ namespace ElveZo.Views
 
         private bool CheckPassword()
         {
-            var oo = GeneralOptions.Load();
+            var options = GeneralOptions.Load();
             // The password is compared as a hash against the stored PasswordHash. The options are
             // reloaded on every attempt, so a hash changed elsewhere takes effect immediately.
-            return GeneralOptions.ComputeShaHash(tbPassword.Password).Equals(oo.PasswordHash);
+            return GeneralOptions.ComputeShaHash(tbPassword.Password).Equals(options.PasswordHash);
         }
 
         private void btnAbort_Click(object sender, RoutedEventArgs e)
