@@ -229,7 +229,7 @@ namespace ElveZo
                 }
             }
             // ToList forces the Save iterator to run; without it nothing would be written.
-            var value = result.Save().ToList();
+            result.Save().ToList();
             return result;
         }
     }

@@ -518,7 +518,7 @@ namespace ElveZo {
         public void BuildTemplateTree() {
             tvDesigns.Nodes.Clear();
             for (int i = 0; i < Templates.Count; i++) {
-                TreeNode treeNode = tvDesigns.Nodes.Add(Templates[i].Name);
+                tvDesigns.Nodes.Add(Templates[i].Name);
             }
         }
 

@@ -1391,7 +1391,6 @@ namespace ElveZo
                 // indicators.
                 Loading(false);
                 IsLoading = true;
-                var bt = new BackgroundSettings();
                 // A custom screen needs the Movie_Image type and settings that differ from a
                 // default BackgroundSettings. Other types, apart from Animation, set IsLoading
                 // without showing anything.
@@ -1444,8 +1443,7 @@ namespace ElveZo
                 var loadingDecorator = LogicalTreeHelper.FindLogicalNode(BaseGrid, "LoadingIndicator") as System.Windows.Controls.Grid;
                 if (loadingDecorator != null)
                 {
-                    var grid = loadingDecorator as System.Windows.Controls.Grid;
-                    BaseGrid.Children.Remove(grid);
+                    BaseGrid.Children.Remove(loadingDecorator);
                 }
             }
         }
@@ -1838,15 +1836,13 @@ namespace ElveZo
                         {
                             pal = new BitmapPalette(palette);
                         }
-                        var newWnB = new WriteableBitmap(
+                        wd.Bitmap = new WriteableBitmap(
                             bmp.Width,
                             bmp.Height,
                             bmp.HorizontalResolution,
                             bmp.VerticalResolution,
                             bmp.PixelFormat.Convert(),
                             pal);
-
-                        wd.Bitmap = newWnB;
                         wd.Image.Source = wd.Bitmap;
                     }
 

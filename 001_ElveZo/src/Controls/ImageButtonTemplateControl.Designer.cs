@@ -96,7 +96,7 @@ namespace ElveZo.Controls
         public Template GetTemplate()
         {
             return new ImageButtonTemplate() {
-                Image = (string)tbImageButtonPath.Text,
+                Image = tbImageButtonPath.Text,
                 Location = new Point((int)nudImageButtonX.Value, (int)nudImageButtonY.Value),
                 Scale = (float)nudImageButtonScale.Value,
                 Show = chkImageButtonShow.Checked,

@@ -415,10 +415,7 @@ namespace ElveZo.Libraries
                 }
             }
             
-            // 2. Calculate Scaling Factor
-            float currentScaleFactor = HpglToPrimeraFactor;
-
-            // 3. Prepare Transformation
+            // 2. Prepare Transformation
             // Calculate offset to normalize content to (0,0) BEFORE scaling
             // This ensures that scaling (e.g. 0.98) is applied relative to the content's origin,
             // preserving its relative position/alignment (Top/Center/Bottom) on the label.
@@ -435,7 +432,7 @@ namespace ElveZo.Libraries
 
             var sb = new StringBuilder();
             
-            // 4. Reconstruct Path
+            // 3. Reconstruct Path
             sb.Append("IN;");
             foreach (Match m in matches)
             {
@@ -445,10 +442,10 @@ namespace ElveZo.Libraries
                 {
                     // Normalize (shift to 0,0) AND Scale
                     // Since offsets are applied inside multiplication, distances are scaled correctly
-                    int finalX = (int)Math.Round((x + offsetX) * currentScaleFactor + primeraOffsetX);
+                    int finalX = (int)Math.Round((x + offsetX) * HpglToPrimeraFactor + primeraOffsetX);
                     // Example: y = 1100 with minY = 100 and no location: (1000 * 0.984252) rounds
                     // to 984.
-                    int finalY = (int)Math.Round((y + offsetY) * currentScaleFactor + primeraOffsetY);
+                    int finalY = (int)Math.Round((y + offsetY) * HpglToPrimeraFactor + primeraOffsetY);
                     
                     sb.Append($"{cmd}{finalX},{finalY};");
                 }

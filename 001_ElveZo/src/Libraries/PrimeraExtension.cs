@@ -54,9 +54,9 @@ namespace ElveZo.Libraries
                 manager.Register(r);
             }       
 
-            var d = manager.RefreshPrinterList();
+            manager.RefreshPrinterList();
 
-            var foundP = new List<IPrimeraPrinter>();
+            var foundPrinters = new List<IPrimeraPrinter>();
 
             foreach (var p in manager.GetAllPrinters())
             {
@@ -65,10 +65,10 @@ namespace ElveZo.Libraries
                 if (p.CurrentState == SystemStatus.Offline && !getOfflinePrinters)
                     continue;
 
-                foundP.Add(p);
+                foundPrinters.Add(p);
             }
             
-            return foundP;
+            return foundPrinters;
         }
 
         public static IPrimeraPrinter GetPrinter(PrinterManager manager, string name)
@@ -261,34 +261,29 @@ namespace ElveZo.Libraries
             /// </summary>
             public static void ShowWarningAllPrinters(bool removeOptions = false)
             {
-                var printer = PrimeraExtension.GetPrinter(PrinterManager.Instance);
+                var printers = PrimeraExtension.GetPrinter(PrinterManager.Instance);
 
-                ShowWarningAllPrinters(printer, removeOptions);
+                ShowWarningAllPrinters(printers, removeOptions);
             }
 
             public static void ShowWarningAllPrinters(List<IPrimeraPrinter> printers, bool removeOptions = false)
             {
-                var l = new List<PrimeraPrinterData>();
+                var printerData = new List<PrimeraPrinterData>();
 
                 foreach (var p in printers)
                 {
-                    l.Add(FromPrinter(p));
+                    printerData.Add(FromPrinter(p));
                 }
-
-                // These two flags are computed but nothing below reads them. The dialog is driven
-                // by the text and links built from each printer's data.
-                var showMaterialWarning = l.Where(x => x.MediaDataSupplied && x.MediaPercentage <= Konfiguration.LowMaterials).Any();
-                var showInkWarning = l.Where(x => x.InkDataSupplied && x.InkPercentage <= Konfiguration.LowMaterials).Any();
 
                 var listOfLink = new List<string>();
 
                 var strBuilder = new StringBuilder();
 
-                foreach (var li in l)
+                foreach (var data in printerData)
                 {
-                    strBuilder.AppendLine(li.ToString());
+                    strBuilder.AppendLine(data.ToString());
                 
-                    foreach(var link in li.GetLink())
+                    foreach(var link in data.GetLink())
                     {
                         // Links are deduplicated so printers sharing a filter open the shop page
                         // once. For example, an LX600 and an LX610 both low on ink give a single

@@ -291,9 +291,7 @@ namespace ElveZo.Templates
 
                     // The file is read on every Update, and a missing file throws here, since this
                     // branch does not check File.Exists.
-                    Bitmap img1 = (Bitmap)ImageExtensions.FromByteArray(File.ReadAllBytes(Image));
-
-                    System.Windows.Media.Imaging.BitmapImage img2;
+                    Bitmap bitmap = (Bitmap)ImageExtensions.FromByteArray(File.ReadAllBytes(Image));
 
                     if (SizingOptions == ImageSizingOptions.Scale)
                     {
@@ -306,11 +304,11 @@ namespace ElveZo.Templates
                                 // Compensates for the file's own DPI: a 300 dpi image shown at
                                 // ToDPI 96 gives res 3.125, so Scale 100 becomes about 32 before
                                 // options.Scale is applied.
-                                float res = (float)img1.HorizontalResolution / options.ToDPI;
+                                float res = bitmap.HorizontalResolution / options.ToDPI;
                                 scaleX = scaleX / res;
                             }
 
-                            img1 = (Bitmap)img1.Scale(scaleX * options.Scale);
+                            bitmap = (Bitmap)bitmap.Scale(scaleX * options.Scale);
                         }
                     }
                     else if (SizingOptions == ImageSizingOptions.Absolute)
@@ -319,23 +317,21 @@ namespace ElveZo.Templates
                         {
                             if (options.ConvertMMToPX)
                             {
-                                System.Drawing.Size size1 = ElveZo.Libraries.Definitions.mmToPx(Size);
-                                img1 = (Bitmap)img1.Resize(new System.Drawing.Size((int)(size1.Width * options.Scale), (int)(size1.Height * options.Scale)));
+                                System.Drawing.Size sizePx = ElveZo.Libraries.Definitions.mmToPx(Size);
+                                bitmap = (Bitmap)bitmap.Resize(new System.Drawing.Size((int)(sizePx.Width * options.Scale), (int)(sizePx.Height * options.Scale)));
                             }
                             else
                             {
-                                img1 = (Bitmap)img1.Resize(new System.Drawing.Size((int)(Size.Width * options.Scale), (int)(Size.Height * options.Scale)));
+                                bitmap = (Bitmap)bitmap.Resize(new System.Drawing.Size((int)(Size.Width * options.Scale), (int)(Size.Height * options.Scale)));
                             }
                         }
                     }
 
-                    img2 = img1.ToWPFImage();
-
-                    img.Source = img2;
+                    img.Source = bitmap.ToWPFImage();
                     // The element takes the pixel size of the already scaled bitmap, so any
                     // scaling happens in the bitmap and not through Stretch.
-                    img.Height = img1.Height;
-                    img.Width = img1.Width;
+                    img.Height = bitmap.Height;
+                    img.Width = bitmap.Width;
                 }
 
 

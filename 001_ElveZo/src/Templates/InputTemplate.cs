@@ -94,7 +94,6 @@ namespace ElveZo.Templates
                 SizeF printTextSize = g.MeasureDisplayString(Text, printFont);
                 SizeF printSuffixSize = g.MeasureDisplayString(Suffix, printSuffixFont);
                 SizeF printPrefixSize = g.MeasureDisplayString(Prefix, printPrefixFont);
-                SizeF printTextSize2;
 
                 float printFontSize = printFont.Size;
                 float printPrefixFontSize = printPrefixFont.Size;
@@ -126,11 +125,9 @@ namespace ElveZo.Templates
                         printTextSize = g.MeasureDisplayString(Text, printFont);
                         printSuffixSize = g.MeasureDisplayString(Suffix, printSuffixFont);
                         printPrefixSize = g.MeasureDisplayString(Prefix, printPrefixFont);
-
-                        printTextSize2 = printTextSize;
                     }
                     // Solange prüfen, bis die Größe passt
-                    while (printTextSize2.Width > Width && printFontSize - quadStroke > 0.1f);
+                    while (printTextSize.Width > Width && printFontSize - quadStroke > 0.1f);
                 }
 
                 // Without AutoDownscaling, quadStroke stays at −0.1, so factor is slightly above
@@ -142,7 +139,6 @@ namespace ElveZo.Templates
                 // Text und Positionen vorbereiten
                 float x = Location.X;
                 float y = Location.Y;
-                var elementsPosition = new PointF(x, y);
 
                 // Location is the centre of the text; the top-left corner is moved back by half
                 // the measured size.
@@ -478,7 +474,7 @@ namespace ElveZo.Templates
 
 
 
-                // === SIMPLE UND ROBUSTE PLACEHOLDER-LÖSUNG ===
+                // Placeholder
                 bool isPlaceholder = (txt.Tag as string) == "placeholder";
                 bool isEmptyOrPlaceholder = string.IsNullOrWhiteSpace(txt.Text) || isPlaceholder;
 
@@ -503,7 +499,6 @@ namespace ElveZo.Templates
                     }
                 }
                 // Bei normalen Texten: Foreground ist bereits gesetzt
-                // === ENDE PLACEHOLDER-LÖSUNG ===
             }
         }
 

@@ -1500,7 +1500,7 @@ namespace ElveZo.Libraries.Editor
             if (hitResult == null)
                 return null;
 
-            var current = hitResult.VisualHit as DependencyObject;
+            var current = hitResult.VisualHit;
             while (current != null && current != this)
             {
                 if (current is FrameworkElement element && element.Tag is string identifier)
@@ -1633,7 +1633,7 @@ namespace ElveZo.Libraries.Editor
             bool maintainAspectRatio = false;
             float aspectRatio = 1.0f;
 
-            if (SelectedTemplate is WebcamTemplate webcamTemplate && MaintainWebcamAspectRatio)
+            if (SelectedTemplate is WebcamTemplate && MaintainWebcamAspectRatio)
             {
                 maintainAspectRatio = true;
                 var cameraSettings = GeneralOptions.Current?.CameraSettings;
