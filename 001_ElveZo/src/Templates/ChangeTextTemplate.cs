@@ -73,8 +73,7 @@ namespace ElveZo.Templates
             // The modulo keeps a stored index valid after the text shrinks. Example: index 5 with
             // 3 lines shows line 2.
             var idx = GetCount() % lines.Length;
-            var el = lines[idx];
-            return el;
+            return lines[idx];
         }
 
         public override UIElement Display(DisplayOptions options)
