@@ -107,9 +107,6 @@ public class APIClient : IDisposable
         // GetProperties(BindingFlags.Public)
         foreach (PropertyInfo prop in o.GetType().GetProperties())
         {
-            // Nullable<T> auflösen
-            _ = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
-
             string key = prop.Name;
 
             try
