@@ -60,14 +60,14 @@ public class Exporter
         return copyTarget;
     }
 
-    public GeneralOptions _options { get; set; }
+    public GeneralOptions Options { get; set; }
 
-    public List<DesignTemplate> _templates { get; set; }
+    public List<DesignTemplate> Templates { get; set; }
 
     public Exporter(GeneralOptions options, List<DesignTemplate> templates)
     {
-        _options = options;
-        _templates = templates;
+        Options = options;
+        Templates = templates;
     }
 
     /// <summary>
@@ -327,9 +327,9 @@ public class Exporter
 
         var general = Path.Combine(sourcePath, "General");
         Directory.CreateDirectory(general);
-        _options.CopyToDirectory(general);
+        Options.CopyToDirectory(general);
 
-        foreach (var design in _templates)
+        foreach (var design in Templates)
         {
             // Identifier becomes a folder name, and Import later uses that folder name as the
             // design folder, so it must be a valid path segment and unique per export.

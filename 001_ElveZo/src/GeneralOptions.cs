@@ -186,46 +186,46 @@ namespace ElveZo
             var result = GeneralOptions.Load(Path.Combine(directory, "General.xml"));
             if (!string.IsNullOrWhiteSpace(result.MainBackground))
             {
-                string variableDirectory = Path.Combine(directory, Path.GetFileName(result.MainBackground));
-                string variableTarget = Path.Combine(targetDirectory, Path.GetFileName(result.MainBackground));
-                if (File.Exists(variableDirectory))
+                string sourceFile = Path.Combine(directory, Path.GetFileName(result.MainBackground));
+                string targetFile = Path.Combine(targetDirectory, Path.GetFileName(result.MainBackground));
+                if (File.Exists(sourceFile))
                 {
-                    File.Copy(variableDirectory, variableTarget, true);
-                    result.MainBackground = variableTarget;
+                    File.Copy(sourceFile, targetFile, true);
+                    result.MainBackground = targetFile;
                 }
             }
 
             if (!string.IsNullOrWhiteSpace(result.ScreenSaver.Pfad))
             {
-                string variableDirectory = Path.Combine(directory, Path.GetFileName(result.ScreenSaver.Pfad));
-                string variableTarget = Path.Combine(targetDirectory, Path.GetFileName(result.ScreenSaver.Pfad));
+                string sourceFile = Path.Combine(directory, Path.GetFileName(result.ScreenSaver.Pfad));
+                string targetFile = Path.Combine(targetDirectory, Path.GetFileName(result.ScreenSaver.Pfad));
                 
-                if (File.Exists(variableDirectory))
+                if (File.Exists(sourceFile))
                 {
-                    File.Copy(variableDirectory, variableTarget, true);
-                    result.ScreenSaver.Pfad = variableTarget;
+                    File.Copy(sourceFile, targetFile, true);
+                    result.ScreenSaver.Pfad = targetFile;
                 }
             }
 
             if (result.PreviousButtonTemplate != null && !string.IsNullOrWhiteSpace(result.PreviousButtonTemplate.Image))
             {
-                string variableDirectory = Path.Combine(directory, Path.GetFileName(result.PreviousButtonTemplate.Image));
-                string variableTarget = Path.Combine(targetDirectory, Path.GetFileName(result.PreviousButtonTemplate.Image!));
-                if (File.Exists(variableDirectory))
+                string sourceFile = Path.Combine(directory, Path.GetFileName(result.PreviousButtonTemplate.Image));
+                string targetFile = Path.Combine(targetDirectory, Path.GetFileName(result.PreviousButtonTemplate.Image!));
+                if (File.Exists(sourceFile))
                 {
-                    File.Copy(variableDirectory, variableTarget, true);
-                    result.PreviousButtonTemplate.Image = variableTarget;
+                    File.Copy(sourceFile, targetFile, true);
+                    result.PreviousButtonTemplate.Image = targetFile;
                 }
             }
 
             if (result.NextButtonTemplate != null && !string.IsNullOrWhiteSpace(result.NextButtonTemplate.Image))
             {
-                string variableDirectory = Path.Combine(directory, Path.GetFileName(result.NextButtonTemplate.Image));
-                string variableTarget = Path.Combine(targetDirectory, Path.GetFileName(result.NextButtonTemplate.Image!));
-                if (File.Exists(variableDirectory))
+                string sourceFile = Path.Combine(directory, Path.GetFileName(result.NextButtonTemplate.Image));
+                string targetFile = Path.Combine(targetDirectory, Path.GetFileName(result.NextButtonTemplate.Image!));
+                if (File.Exists(sourceFile))
                 {
-                    File.Copy(variableDirectory, variableTarget, true);
-                    result.NextButtonTemplate.Image = variableTarget;
+                    File.Copy(sourceFile, targetFile, true);
+                    result.NextButtonTemplate.Image = targetFile;
                 }
             }
             // ToList forces the Save iterator to run; without it nothing would be written.

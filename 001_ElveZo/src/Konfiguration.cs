@@ -1965,7 +1965,7 @@ namespace ElveZo {
                         if (openFileDialog.ShowDialog() == CommonFileDialogResult.Ok) {
                             var folder = openFileDialog.FileName;
                             try {
-                                var exporter = Exporter.Import(file, folder);
+                                Exporter.Import(file, folder);
                                 selectedTemplate = -1;
                                 InitializeView();
                                 MessageBox.Show("Der Import wurde erfolgreich abgeschlossen.", "Importieren", MessageBoxButtons.OK, MessageBoxIcon.Information);

@@ -128,7 +128,7 @@ public class DesignTests : IDisposable
         Assert.Equal(Path.Combine(target, "General", "main.png"), importedOptions.MainBackground);
         Assert.Equal(Path.Combine(target, "General", "schoner.mp4"), importedOptions.ScreenSaver.Pfad);
         Assert.True(File.Exists(importedOptions.MainBackground));
-        Assert.Equal(1280, imported._options.DisplayWidth);
+        Assert.Equal(1280, imported.Options.DisplayWidth);
         // The archive's extracted copy is gone
         Assert.DoesNotContain(Directory.GetDirectories(Path.GetTempPath()), x => Directory.Exists(Path.Combine(x, design.Identifier)));
 
