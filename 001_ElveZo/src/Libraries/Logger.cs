@@ -71,8 +71,8 @@ namespace ElveZo.Libraries
                     
                     // One file per calendar day from local time; errors, info and debug share it,
                     // while performance entries go to a separate file.
-                    string datum = $"ElveZo_{DateTime.Now:yyyy-MM-dd}.log";
-                    string path = Path.Combine(LogPath, datum);
+                    string fileName = $"ElveZo_{DateTime.Now:yyyy-MM-dd}.log";
+                    string path = Path.Combine(LogPath, fileName);
 
                     string logEntry = $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] ERROR: {message}";
                     
@@ -121,8 +121,8 @@ namespace ElveZo.Libraries
                 {
                     Directory.CreateDirectory(LogPath);
                     
-                    string datum = $"ElveZo_{DateTime.Now:yyyy-MM-dd}.log";
-                    string path = Path.Combine(LogPath, datum);
+                    string fileName = $"ElveZo_{DateTime.Now:yyyy-MM-dd}.log";
+                    string path = Path.Combine(LogPath, fileName);
 
                     string logEntry = $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] DEBUG: {message}\n";
                     File.AppendAllText(path, logEntry);
@@ -146,8 +146,8 @@ namespace ElveZo.Libraries
                 {
                     Directory.CreateDirectory(LogPath);
                     
-                    string datum = $"ElveZo_{DateTime.Now:yyyy-MM-dd}.log";
-                    string path = Path.Combine(LogPath, datum);
+                    string fileName = $"ElveZo_{DateTime.Now:yyyy-MM-dd}.log";
+                    string path = Path.Combine(LogPath, fileName);
 
                     string logEntry = $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] INFO: {message}\n";
                     File.AppendAllText(path, logEntry);
@@ -177,8 +177,8 @@ namespace ElveZo.Libraries
                 {
                     Directory.CreateDirectory(LogPath);
                     
-                    string datum = $"ElveZo_Performance_{DateTime.Now:yyyy-MM-dd}.log";
-                    string path = Path.Combine(LogPath, datum);
+                    string fileName = $"ElveZo_Performance_{DateTime.Now:yyyy-MM-dd}.log";
+                    string path = Path.Combine(LogPath, fileName);
 
                     string logEntry = $"[{DateTime.Now:HH:mm:ss}] SLOW: {operation} dauerte {milliseconds}ms (Schwellenwert: {thresholdMs}ms)\n";
                     File.AppendAllText(path, logEntry);
